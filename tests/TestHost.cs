@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// What the tests share: a fresh engine in a temp folder, and the server stand-in started
+/// in-process on free loopback ports.
+/// </summary>
+public static class TestHost
+{
+    static GameServer.StandIn standIn;
+
+    /// <summary>The stand-in servers, started once for the whole run.</summary>
+    public static GameServer.StandIn Servers
+    {
+        get
+        {
+            if (standIn == null)
+            {
+                standIn = new GameServer.StandIn();
+                standIn.Start();
+            }
+            return standIn;
+        }
+    }
+
+    /// <summary>Resets the engine into a new empty data folder and returns that folder.</summary>
+    public static string FreshEngine()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        EngineHost.Reset(dir);
+        // The plain singletons (servers, Player, Game...) would carry one test's state into the next.
+        foreach (var type in typeof(MainController).Assembly.GetTypes())
+        {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+            {
+                if (field.FieldType == type && !field.IsInitOnly && !type.IsGenericTypeDefinition)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
+        return dir;
+    }
+}
