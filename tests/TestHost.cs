@@ -37,7 +37,7 @@ public static class TestHost
         {
             foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
             {
-                if (field.FieldType == type && !field.IsInitOnly && !type.IsGenericTypeDefinition)
+                if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral && !type.IsGenericTypeDefinition)
                 {
                     field.SetValue(null, null);
                 }
