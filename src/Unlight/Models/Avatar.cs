@@ -172,7 +172,9 @@ namespace Unlight.Models
 
 			// PartInvIdSet, PartIdSet and PartUsedSet must each hold at least partNum entries.
 			// Each new inventory adds itself to AvatarPartInventory's static registry, so nothing
-			// is kept here.
+			// is kept here. The registry is emptied first, so an avatar rebuilt after a restart
+			// does not also hold the previous avatar's parts.
+			AvatarPartInventory.ResetData();
 			for( int i=0 ; i<partNum ; i++ )
 			{
 				AvatarPartinventoryParam inv_param = new AvatarPartinventoryParam();

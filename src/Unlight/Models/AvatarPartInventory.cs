@@ -156,4 +156,26 @@ namespace Unlight.Models
 		#endregion
 	}
 
+	/// <summary>
+	/// Orders inventories by their part's type, which is the order the parts are layered in.
+	/// </summary>
+	public class PartsInventryTypeComparer : IComparer<AvatarPartInventory>
+	{
+		public int Compare(AvatarPartInventory x, AvatarPartInventory y)
+		{
+			return x.AvatarPart.Type.CompareTo(y.AvatarPart.Type);
+		}
+	}
+
+	/// <summary>
+	/// Orders inventories by part id.
+	/// </summary>
+	public class PartsInventryPartsIDComparer : IComparer<AvatarPartInventory>
+	{
+		public int Compare(AvatarPartInventory x, AvatarPartInventory y)
+		{
+			return x.AvatarPart.PartsID.CompareTo(y.AvatarPart.PartsID);
+		}
+	}
+
 }

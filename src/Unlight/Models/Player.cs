@@ -531,11 +531,14 @@ namespace Unlight.Models
 			// negative.
 			int hashInt = BitConverter.ToInt32(hashBytes,0);
 			
-			Debugger.Log("Player: Server Index is " + hashInt % num);
+			// C# remainder keeps the sign of hashInt, so a negative remainder is moved up by num
+			// to give an index in 0..num-1; for example -7 % 3 is -1, which becomes 2.
+			int index = hashInt % num;
+			if (index < 0) index += num;
+
+			Debugger.Log("Player: Server Index is " + index);
 			
-			// C# remainder keeps the sign of hashInt, so a negative hash gives an index in
-			// -(num-1)..0; for example -7 % 3 is -1.
-			return hashInt % num;
+			return index;
 		}
 
 		public void OnRealMoneyShop()

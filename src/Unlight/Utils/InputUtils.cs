@@ -38,7 +38,7 @@ namespace Unlight.Utils
                 if (Input.touchCount > 0)
                 {
                     // Only the first finger is read, and any other touches are ignored.
-                    return Input.GetTouch(0).phase;
+                    return (TouchInfo)Input.GetTouch(0).phase;
                 }
             }
 
