@@ -100,6 +100,9 @@ public class SegmentDeckTabs
     {
         if (criteria.ContainsKey(type))
         {
+            // Removes from a copy: the default list stays whole, and the new instance is what
+            // makes Filtering apply that filter.
+            criteria[type] = new List<int>(criteria[type]);
             foreach (var old in oldSet)
             {
                 criteria[type].RemoveAll(c => c == old);

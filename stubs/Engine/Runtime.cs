@@ -467,6 +467,8 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
             {
                 if (depth > 3) return null;
+                // The game's own components left unset are prefabs, not live scene objects.
+                if (typeof(Component).IsAssignableFrom(type) && type.Assembly != engine) return Asset(type, name);
                 if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
                 {
                     var g = new GameObject(name);
