@@ -217,7 +217,10 @@ public class MainController : BaseController
     {
         get
         {
-            this.serverInfoURL = "https://storage.game.example/assets/";
+            if (ReleaseURLOn)
+            {
+                this.serverInfoURL = "https://storage.game.example/assets/";
+            }
             return this.serverInfoURL;
         }
     }
@@ -226,7 +229,10 @@ public class MainController : BaseController
     {
         get
         {
-            this.serverInfoXML = "config_mobile.xml";
+            if (ReleaseURLOn)
+            {
+                this.serverInfoXML = "config_mobile.xml";
+            }
             return this.serverInfoXML;
         }
     }
@@ -842,7 +848,7 @@ public class MainController : BaseController
         Unlight.Models.Player.ReLoad();
 
         // スタートに飛ばす
-        this.SwitchScene("restart");
+        this.SwitchScene("Restart");
     }
 
     public void SocketClose(string serverName)
@@ -880,7 +886,7 @@ public class MainController : BaseController
         timeoutCounter = 0f;
     }
 
-    protected void DoTimeOut()
+    protected override void DoTimeOut()
     {
         Alerter.Instance.Show(ConstPhrase.NetworkDisconnect, this.ApplicationQuit);
     }
@@ -960,8 +966,8 @@ public class MainController : BaseController
     /// </summary>
     private IEnumerator GetXmlText()
     {
-        // ServerInfoURL and ServerInfoXML overwrite their inspector fields each time they are
-        // read, so the serialized values never reach this request.
+        // With ReleaseURLOn set, ServerInfoURL and ServerInfoXML give the release values;
+        // otherwise the inspector's values reach this request.
         string url = ServerInfoURL;
 
         // ConstLoaderの取得待ち
