@@ -499,8 +499,7 @@ public class CardSelector : MonoBehaviour
         }
         else if (must == 1 && selectedCount == must)
         {
-            // Reads the slot at the stored position, which matches only while pageNum is 0.
-            ClearCardCheck(SelectCards[selectedIndexis[0]].ID, SelectCards[selectedIndexis[0]].idx);
+            ClearCardCheck(allCardIds[selectedIndexis[0]], selectedIndexis[0]);
             SelectCardCheck(SelectCards[idx].ID, SelectCards[idx].idx);
         }
         else if (selectedCount < may)
