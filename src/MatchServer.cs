@@ -30,6 +30,7 @@ public class MatchServer : Server
     {
         serverName = "Match";
         command = new Unlight.Network.MatchCommand();
+        base.command = command;
 
         Debug.Log("Create MatchServer GameObject instance.");
     }

@@ -31,7 +31,6 @@ public static class TestHost
     {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        EngineHost.Reset(dir);
         // The plain singletons (servers, Player, Game...) would carry one test's state into the next.
         foreach (var type in typeof(MainController).Assembly.GetTypes())
         {
@@ -39,10 +38,15 @@ public static class TestHost
             {
                 if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral && !type.IsGenericTypeDefinition)
                 {
+                    if (field.GetValue(null) is Server server)
+                    {
+                        server.Close();
+                    }
                     field.SetValue(null, null);
                 }
             }
         }
+        EngineHost.Reset(dir);
         return dir;
     }
 }

@@ -56,7 +56,7 @@ namespace Unlight.Network {
 			Write (data, false);
 		}
 
-		/// <summary>A close asked for here is not reported to the close action.</summary>
+		/// <summary>A close asked for here is not reported to the close action, and what is still unread is dropped.</summary>
 		public void Close () {
 			closeReported = true;
 			closed = true;
@@ -120,7 +120,7 @@ namespace Unlight.Network {
 					batch = new List<byte[]> (s.received);
 					s.received.Clear ();
 				}
-				if (batch.Count > 0 && s.receiveEventFunc != null)
+				if (batch.Count > 0 && s.receiveEventFunc != null && !s.closeReported)
 					s.receiveEventFunc (batch);
 				if (s.closed) {
 					lock (sockets)
