@@ -22,7 +22,7 @@ public class DataServer : Server
     protected DataServer()
     {
         serverName = "Data";
-        command = new Unlight.Network.DataCommand();
+        base.command = command = new Unlight.Network.DataCommand();
         Debug.Log("Create Server GameObject instance.");
     }
 

@@ -38,7 +38,7 @@ public class LobbyServer : Server
     protected LobbyServer()
     {
         serverName = "Lobby";
-        command = new Unlight.Network.LobbyCommand();
+        base.command = command = new Unlight.Network.LobbyCommand();
         Debug.Log("Create LobbyServer GameObject instance.");
 
 
@@ -444,7 +444,7 @@ public class LobbyServer : Server
         Debugger.LogRed(cardIdSet);
         // Converts the ids to Card objects now, so the queued pack-open call receives a fixed
         // list.
-        var cards = System.Array.ConvertAll<int, Card>(cardIdSet, Card.ID);
+        var cards = System.Array.ConvertAll<int, Unlight.Models.Card>(cardIdSet, Unlight.Models.Card.ID);
         DarkroomController.Instance.Commands += () =>
         {
             DarkroomController.Instance.OnPackOpenButton(cards);

@@ -31,7 +31,16 @@ public static class TestHost
     {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        // The plain singletons (servers, Player, Game...) would carry one test's state into the next.
+        ResetSingletons();
+        EngineHost.Reset(dir);
+        // Reset's OnDisable/OnDestroy calls may have made new singletons under the old folder.
+        ResetSingletons();
+        return dir;
+    }
+
+    /// <summary>The plain singletons (servers, Player, Game...) would carry one test's state into the next.</summary>
+    static void ResetSingletons()
+    {
         foreach (var type in typeof(MainController).Assembly.GetTypes())
         {
             foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
@@ -46,7 +55,5 @@ public static class TestHost
                 }
             }
         }
-        EngineHost.Reset(dir);
-        return dir;
     }
 }

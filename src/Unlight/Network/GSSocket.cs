@@ -8,8 +8,8 @@ namespace Unlight.Network {
 	/// <summary>
 	/// TCP link to one server. Each packet goes out as an Int32 BE body length, one flag byte
 	/// (1 when the body is encrypted with the session key) and the body. A background thread reads
-	/// whole packets; Dispatch, called once a frame on the main thread, hands them and the close
-	/// event on, so handlers never run on the reader thread.
+	/// whole packets; Dispatch, called once a frame on the main thread, decrypts them and hands them
+	/// and the close event on, so handlers never run on the reader thread.
 	/// </summary>
 	public class GSSocket {
 		static readonly List<GSSocket> sockets = new List<GSSocket> ();
@@ -19,7 +19,7 @@ namespace Unlight.Network {
 		TcpClient client;
 		NetworkStream stream;
 		string sessionKey;
-		readonly List<byte[]> received = new List<byte[]> ();
+		readonly List<KeyValuePair<byte[], bool>> received = new List<KeyValuePair<byte[], bool>> ();
 		volatile bool closed;
 		bool closeReported;
 
@@ -88,10 +88,8 @@ namespace Unlight.Network {
 					byte[] body = new byte[length];
 					if (!ReadFully (body))
 						break;
-					if (head[4] == 1)
-						body = SessionCipher.Apply (body, sessionKey ?? string.Empty);
 					lock (received)
-						received.Add (body);
+						received.Add (new KeyValuePair<byte[], bool> (body, head[4] == 1));
 				}
 			} catch (Exception) {
 			}
@@ -115,9 +113,10 @@ namespace Unlight.Network {
 			lock (sockets)
 				all = sockets.ToArray ();
 			foreach (var s in all) {
-				List<byte[]> batch;
+				var batch = new List<byte[]> ();
 				lock (s.received) {
-					batch = new List<byte[]> (s.received);
+					foreach (var p in s.received)
+						batch.Add (p.Value ? SessionCipher.Apply (p.Key, s.sessionKey ?? string.Empty) : p.Key);
 					s.received.Clear ();
 				}
 				if (batch.Count > 0 && s.receiveEventFunc != null && !s.closeReported)
