@@ -21,6 +21,8 @@ public class BattleController : MonoBehaviour
     [SerializeField]
     private CardSelector cardSelector;
     [SerializeField]
+    private DiceCountInfo diceCountInfo;
+    [SerializeField]
     private Transform tutorialCardEffect;
     [SerializeField]
     private Transform tutorialMarkEffect;
@@ -189,6 +191,8 @@ public class BattleController : MonoBehaviour
         player.TmpCleared += (s, a) => { if (IsCardSelectorOpened) cardSelector.ClearTmpCardSuccess(a.ID, a.Index); };
         player.TmpClearFailed += (s, a) => { if (IsCardSelectorOpened) cardSelector.ClearTmpCardFailure(a.ID, a.Index); };
         player.TmpActionFinished += (s, a) => { if (IsCardSelectorOpened) cardSelector.FinishTmpAction(); };
+        Game.Instance.Table.DiceOpened += (s, a) => diceCountInfo.UpdateDiceCount();
+        Game.Instance.Table.DiceChanged += (s, a) => diceCountInfo.UpdateDiceCount();
         BattleServerSwitcher.Instance.CsBattleOk();
     }
 

@@ -100,7 +100,6 @@ public class PiecesTests : System.IDisposable
     public void DiceCountsShowEachColour()
     {
         var counts = DealtBattle().GetComponentInChildren<DiceCountInfo>(true);
-        counts.UpdateDiceCount();
         var shown = Enumerable.Range(1, 5).Select(c => counts.transform.Find("Color" + c + "/Count").GetComponent<TextMeshProUGUI>().text);
         Assert.Equal(new[] { "0", "1", "1", "0", "1" }, shown);
         Assert.False(counts.transform.Find("Color1/Dice").gameObject.activeSelf);

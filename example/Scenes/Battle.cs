@@ -61,6 +61,7 @@ public static partial class SceneTable
 
         var controller = new GameObject("BattleController").AddComponent<BattleController>();
         BattleSet(controller, "cardSelector", selector);
+        BattleSet(controller, "diceCountInfo", counts);
         BattleSet(controller, "uiEffectCamera", BattleChild(controller.transform, "UIEffectCamera").AddComponent<Camera>());
         BattleSet(controller, "entrantManager", entrants);
         var cardEffect = BattleChild(controller.transform, "TutorialCardEffect");
