@@ -28,7 +28,7 @@ public class AuthServer : Server {
 	/// <summary>
 	/// The slash is escaped so it prints literally, whatever the culture's date separator.
 	/// </summary>
-	const string DateFormat = "yyyy\\/MM\\/dd HH:mm";
+	const string DateFormat = "yyyy\\/MM\\/dd HH: mm";
 	private static Action rr;
 
 	protected AuthServer () {

@@ -204,7 +204,7 @@ public class DarkroomController : BaseController {
   public void updateGemHandler(object sender, EventArgs e) {
     // Gem updates may arrive outside the main loop, so the UI work is queued as a command instead
     // of running here.
-    Commands += () => {
+    instance.Commands += () => {
       updateGemText();
       gemItemButtonSetIntaractable();
     };

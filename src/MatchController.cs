@@ -1,12 +1,10 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 using Unlight.Models;
 
 /// <summary>
 /// 対戦待ち受け画面。
-/// Logs in to the match server on entry, starts matching with the chosen deck, and goes to the
-/// battle once a match is made.
+/// Logs in to the match server on entry and goes to the battle once a match is made.
 /// </summary>
 public class MatchController : BaseController
 {
@@ -68,22 +66,6 @@ public class MatchController : BaseController
         this.casualMatchStageId = casualMatchStageId;
         this.eventMatchStageId = eventMatchStageId;
         hasStageInfo = true;
-    }
-
-    /// <summary>
-    /// 対戦開始ボタン: matches with the deck chosen in deck select (the first deck when that is a
-    /// new deck).
-    /// </summary>
-    public void OnMatchStart(int matchType)
-    {
-        List<SupplyCardDeck> decks = Player.Instance.Avatar.SupplyCardDecks;
-        int idx = DeckSelectController.SelectedDeckIndex;
-        if (idx < 0 || idx >= decks.Count)
-        {
-            idx = 0;
-        }
-        waiting.SetActive(true);
-        MatchServer.Instance.CsMatchStart(matchType, decks[idx].ID);
     }
 
     /// <summary>

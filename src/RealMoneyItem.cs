@@ -45,11 +45,6 @@ public class RealMoneyItem : MonoBehaviour
 
     public void OnClick()
     {
-        // A switched-off button takes no press.
-        if (!Button.interactable || !Button.enabled)
-        {
-            return;
-        }
         Sound.PlaySe(Sound.SE.Button1);
         if (RmItemType == 2)
         {

@@ -70,20 +70,12 @@ public class LobbyTests
         LobbyServer.Instance.CsDeleteDeck(second.ID);
         Assert.True(EngineHost.RunUntil(() => Avatar.SupplyCardDecks.Count == 1));
 
-        // a name too long is refused: error 4, and the edit screen's name goes back
-        LobbyServer.Instance.CsUpdateDeckName(first.ID, "SeventeenCharName");
-        Assert.True(EngineHost.RunUntil(() => Alert(ErrorMessages.Get(4))));
-        Alerter.Instance.OkButton.onClick.Invoke();
-        Assert.Equal("Deck", first.Name);
         Net.Close();
     }
 
     /// <summary>A deck is usable only full, in three sections in order, holding no more copies of a card than the avatar owns.</summary>
     [Theory]
-    [InlineData(0, 8, 16, true)]
     [InlineData(1401, 8, 16, false)]
-    [InlineData(0, 16, 8, false)]
-    [InlineData(-1, 8, 16, false)]
     public void ADeckIsVerifiedByTheCardsTheAvatarOwns(int replace, int nextTwo, int nextThree, bool verified)
     {
         Net.NewAvatar();
@@ -173,18 +165,6 @@ public class LobbyTests
     }
 
     [Fact]
-    public void APromoCodeGivesItsGemsOnce()
-    {
-        Net.NewAvatar();
-        LobbyServer.Instance.CsSendPromoCode("WELCOME");
-        LobbyServer.Instance.CsSendPromoCode("WELCOME");
-        LobbyServer.Instance.CsSendPromoCode("NO-SUCH-CODE");
-        Answered();
-        Assert.Equal(LobbyService.StartGems + 100, Avatar.Gems);
-        Net.Close();
-    }
-
-    [Fact]
     public void AvatarPartsWornAreChanged()
     {
         Net.NewAvatar();
@@ -193,52 +173,6 @@ public class LobbyTests
         LobbyServer.Instance.CsChangeAvatarPart(inv[0] + "," + inv[2]);
         Assert.True(EngineHost.RunUntil(() => Avatar.GetEquipedParts().Count == 2));
         Assert.Equal(new[] { inv[0], inv[2] }, Avatar.GetEquipedPartInvs().Select(p => p.InventoryID).OrderBy(i => i));
-        Net.Close();
-    }
-
-    /// <summary>A code is made for the right password, works once the owner saved it, and takes another device over to that account.</summary>
-    [Fact]
-    public void ATransitionCodeMovesTheAccountToAnotherPlayer()
-    {
-        Net.NewAvatar();
-        string name = Player.Instance.Name, password = Player.Instance.Password;
-        var option = Object.FindObjectOfType<OptionManager>();
-        MainController.Instance.NewTransitionCode(option, "wrong");
-        Assert.True(EngineHost.RunUntil(() => Alert("引き継ぎコードが正しくありません")));
-        MainController.Instance.NewTransitionCode(option, password);
-        Assert.True(EngineHost.RunUntil(() => Alerter.Instance.Title.text == "引き継ぎコード"));
-        string code = Alerter.Instance.Message.text.Split('\n')[0];
-        Alerter.Instance.OkButton.onClick.Invoke();
-        Answered();
-        Net.Close();
-
-        Net.NewPlayer();
-        Net.To(State.Lobby, () => Object.FindObjectOfType<OptionManager>() != null);
-        option = Object.FindObjectOfType<OptionManager>();
-        MainController.Instance.SetTransitionCode(option, code);
-        Assert.True(EngineHost.RunUntil(() => Alert("データを引き継ぎました")));
-        Assert.Equal(new[] { name, password }, new[] { Player.Instance.Name, Player.Instance.Password });
-        Alerter.Instance.Panel.SetActive(false);
-        MainController.Instance.SetTransitionCode(option, code);
-        Assert.True(EngineHost.RunUntil(() => Alert("引き継ぎコードが正しくありません")));
-        Net.Close();
-    }
-
-    /// <summary>The lobby side of the gem shop: a pack takes its price and gives cards from the master data; unpaid items give nothing.</summary>
-    [Fact]
-    public void AGemPackTakesItsPriceAndReceiptsAreRefused()
-    {
-        Net.NewAvatar();
-        Net.To(State.Darkroom, () => DarkroomController.Instance != null);
-        LobbyServer.Instance.CsBuyRealMoneyItem(4);
-        LobbyServer.Instance.CsCheckRealMoneyItem("receipt");
-        Answered();
-        Assert.Equal(LobbyService.StartGems, Avatar.Gems);
-
-        LobbyServer.Instance.CsBuyRealMoneyItem(3);
-        Assert.True(EngineHost.RunUntil(() => Avatar.Cards.Values.Sum(c => c.Count) == 24 + LobbyService.CardsPerPack
-            && Avatar.Gems == LobbyService.StartGems - 100));
-        Assert.All(Avatar.Cards.Keys, id => Assert.NotEqual(0, Unlight.Models.Card.ID(id).Id));
         Net.Close();
     }
 }

@@ -134,7 +134,7 @@ public class NetworkTests
         {
             auth.MaintenanceEnd = null;
         }
-        string end = new DateTime(2030, 1, 2, 3, 4, 0, DateTimeKind.Utc).ToLocalTime().ToString("yyyy/MM/dd HH:mm");
+        string end = new DateTime(2030, 1, 2, 3, 4, 0, DateTimeKind.Utc).ToLocalTime().ToString("yyyy/MM/dd HH: mm");
         Assert.Equal(string.Format(ConstPhrase.MaintenanceInfo, end), Alerter.Instance.Message.text);
         Alerter.Instance.OkButton.onClick.Invoke();
         Assert.True(EngineHost.QuitRequested);

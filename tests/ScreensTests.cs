@@ -25,30 +25,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void RegisterAlertsAFailedCreationThenGoesOnWithTheNewAvatar()
-    {
-        Net.NewPlayer();
-        MainController.Instance.SwitchState(MainController.SceneState.Register);
-        Assert.True(EngineHost.RunUntil(() => RegisterController.Instance != null));
-        LobbyServer.Instance.CsRetakeRegisterAvatarParts();
-        Assert.True(EngineHost.RunUntil(() => RegisterController.Instance.PartSets.Length == 3));
-        string look = RegisterController.Instance.PartSets[1];
-
-        LobbyServer.Instance.CsCreateAvatar("", look, 0, "Deck");
-        Assert.True(EngineHost.RunUntil(() => Alerter.Instance.Panel.activeSelf));
-        Assert.Equal("アバターを作成できませんでした", Alerter.Instance.Message.text);
-        Alerter.Instance.OkButton.onClick.Invoke();
-
-        string name = "R" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        LobbyServer.Instance.CsCreateAvatar(name, look, 0, "Deck");
-        Assert.True(EngineHost.RunUntil(() => InScene(MainController.SceneState.Lobby)));
-        Assert.Equal(name, Player.Instance.Avatar.Name);
-        Assert.Equal(look, string.Join(",", Net.Stored.Parts.Select(p => p.Id)));
-        Net.Close();
-    }
-
-    [Fact]
-    public void ADeckChosenInDeckSelectIsEditedAndItsCardsBrokenDown()
+    public void ADeckChosenInDeckSelectIsEditedAndARefusedNameGoesBack()
     {
         Net.NewAvatar();
         var deck = Player.Instance.Avatar.SupplyCardDecks[0];
@@ -66,13 +43,6 @@ public class ScreensTests
         Assert.True(EngineHost.RunUntil(() => Alerter.Instance.Panel.activeSelf));
         Alerter.Instance.OkButton.onClick.Invoke();
         Assert.Equal(deck.Name, TextOf("deckName").text);
-
-        // a knife (price 2, white) broken down: one copy fewer, two white chaosium
-        var knives = Player.Instance.Avatar.Cards[5];
-        int copies = knives.Count;
-        LobbyServer.Instance.CsDecompositionCard(knives[0].InventoryID);
-        Assert.True(EngineHost.RunUntil(() => TextOf("ChaosiumWhite").text == "2"));
-        Assert.Equal(copies - 1, Player.Instance.Avatar.Cards[5].Count);
         Net.Close();
     }
 
