@@ -2,7 +2,7 @@
 // asset bundles, enums and attributes.
 //
 // Asset bundles: the body of a bundle is a text list, one asset per line, "[Type:]name" ('#' lines and blank lines
-// are skipped). Type is an engine type name (Sprite, Texture2D, Material, Shader, AudioClip, TextAsset, GameObject)
+// are skipped). Type is an engine type name (Sprite, Material, Shader, AudioClip, GameObject)
 // or a component type (e.g. SpriteRenderer: an asset GameObject named name carrying that component, its sprite a
 // blank Sprite of the same name); no type means Sprite. LoadAssetWithSubAssetsAsync(name) returns every asset of the
 // bundle (the stand-in treats a bundle as one asset with its sub-assets).
@@ -22,32 +22,21 @@ namespace UnityEngine
         }
         static string S(object o) { return o == null ? "Null" : o.ToString(); }
         public static void Log(object message) { Write(S(message)); }
-        public static void Log(object message, Object context) { Write(S(message)); }
-        public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args)); }
-        public static void LogWarning(object message) { Write("Warning: " + S(message)); }
         public static void LogError(object message) { Write("Error: " + S(message)); }
-        public static void LogError(object message, Object context) { Write("Error: " + S(message)); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error: " + string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write("Error: " + S(exception)); }
     }
 
     /// <summary>Game time: advanced by the host's EngineHost.Step(deltaTime) only.</summary>
     public static class Time
     {
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
-        public static float unscaledTime { get { return time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
-        internal static void Advance(float dt) { frameCount++; deltaTime = dt; time += dt; }
-        internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
+        internal static void Advance(float dt) { frameCount++; time += dt; }
+        internal static void Reset() { time = 0; frameCount = 0; }
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
-    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
+    public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
+    public enum DeviceOrientation { LandscapeLeft, LandscapeRight }
+    public enum SystemLanguage { English = 10, Japanese = 22, ChineseTraditional = 41 }
 
     public static class Screen
     {
@@ -60,13 +49,10 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
-        /// <summary>The stand-in plays an Android device; isEditor and systemLanguage may be set by the host.</summary>
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        /// <summary>isEditor and systemLanguage may be set by the host.</summary>
         public static bool isEditor { get; set; }
-        public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static int targetFrameRate { get; set; } = -1;
-        public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
+        public static void OpenURL(string url) { }
         /// <summary>Sets EngineHost.QuitRequested and sends OnApplicationQuit to every behaviour (once).</summary>
         public static void Quit() { Rt.Quit(); }
     }
@@ -120,17 +106,11 @@ namespace UnityEngine
 
         static void Set(string key, object v) { values[key] = v; Save(); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
     }
 
     /// <summary>Text files under EngineHost.ResourcesPath load as TextAsset; anything else is a blank placeholder of the
@@ -184,8 +164,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text
         {
@@ -195,25 +173,13 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(data, skip, data.Length - skip);
             }
         }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 
     // ---- assets ----
-    public class Texture : Object
-    {
-        public virtual int width { get; set; } = 2;
-        public virtual int height { get; set; } = 2;
-    }
-    public class Texture2D : Texture
-    {
-        internal Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
     public class Sprite : Object
     {
         internal Sprite() { }
-        public Texture2D texture { get; internal set; }
         public Rect rect { get { return new Rect(0, 0, 100, 100); } }
     }
     public class Shader : Object
@@ -231,25 +197,11 @@ namespace UnityEngine
     public class Material : Object
     {
         internal Material() { shader = Shader.Find("Sprites/Default"); }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public void SetFloat(string name, float value) { props[name] = value; }
-        public float GetFloat(string name) { return props.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-        public void SetColor(string name, Color value) { props[name] = value; }
-        public Color GetColor(string name) { return props.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
     }
     public class AudioClip : Object
     {
         internal AudioClip() { }
-        public float length { get { return 0f; } }
-    }
-    public class Avatar : Object
-    {
-        internal Avatar() { }
     }
 
     public sealed class AssetBundle : Object
@@ -280,12 +232,6 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest(assets.ToArray()); }
         public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name) { return new AssetBundleRequest(assets.ToArray()); }
-        public Object[] LoadAllAssets() { return assets.ToArray(); }
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            foreach (var a in assets) if (a is T t && a.name == name) return t;
-            return null;
-        }
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (var a in assets) a.destroyed = true;
@@ -297,7 +243,6 @@ namespace UnityEngine
     {
         readonly Object[] all;
         internal AssetBundleRequest(Object[] all) { this.all = all; done = true; }
-        public Object asset { get { return all.Length > 0 ? all[0] : null; } }
         public Object[] allAssets { get { return all; } }
     }
 
@@ -306,7 +251,6 @@ namespace UnityEngine
         public static bool ready { get { return true; } }
         /// <summary>Nothing is ever cached by the stand-in.</summary>
         public static bool IsVersionCached(string url, Hash128 hash) { return false; }
-        public static bool ClearCache() { return true; }
     }
 
     public struct Hash128
@@ -318,7 +262,6 @@ namespace UnityEngine
             foreach (var c in (hashString ?? "").Trim().ToLowerInvariant()) if (Uri.IsHexDigit(c) && sb.Length < 32) sb.Append(c);
             return new Hash128 { hex = sb.ToString().PadRight(32, '0') };
         }
-        public bool isValid { get { return hex != null && hex.Trim('0').Length > 0; } }
         public override string ToString() { return hex ?? new string('0', 32); }
         public static bool operator ==(Hash128 a, Hash128 b) { return a.ToString() == b.ToString(); }
         public static bool operator !=(Hash128 a, Hash128 b) { return !(a == b); }
@@ -330,7 +273,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         /// <summary>The first active enabled camera tagged MainCamera, else the first active enabled camera.</summary>
         public static Camera main
         {
@@ -362,57 +304,37 @@ namespace UnityEngine
         }
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-        public Material material { get; set; }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public int sortingOrder { get; set; }
-    }
-    public sealed class SpriteRenderer : Renderer
+    public sealed class SpriteRenderer : Component
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class Animator : Behaviour
     {
-        /// <summary>Triggers set so far, in order (the stand-in plays no animations).</summary>
-        internal readonly List<string> triggers = new List<string>();
-        public void SetTrigger(string name) { triggers.Add(name); }
+        /// <summary>The stand-in plays no animations.</summary>
+        public void SetTrigger(string name) { }
     }
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public struct LayerMask
     {
         static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-        public int value;
         /// <summary>Built-in layers keep their numbers; any other name gets the next user layer (8, 9, ...), like project layers.</summary>
         public static int NameToLayer(string layerName)
         {
@@ -423,16 +345,9 @@ namespace UnityEngine
             names.Add(layerName);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
     }
 
     // ---- attributes ----
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }

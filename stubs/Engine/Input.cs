@@ -2,12 +2,8 @@
 //
 // Nothing is pressed unless the host sets it. Driving input from a test or the host (between EngineHost.Step calls):
 //   Input.mousePosition = new Vector3(x, y, 0);   // settable; stays until changed
-//   Input.PressMouse(0);     // next frame: GetMouseButtonDown(0) true for that frame, GetMouseButton(0) true until released
-//   Input.ReleaseMouse(0);   // next frame: GetMouseButtonUp(0) true for that frame, GetMouseButton(0) false
-//   Input.ClickMouse(0);     // press on the next frame, release on the frame after it
-//   Input.PressKey(KeyCode.Space); Input.ReleaseKey(KeyCode.Space); Input.TapKey(KeyCode.Escape)   // same, for keys
-//   Input.SetTouches(new Touch { position = new Vector2(x, y), phase = TouchPhase.Began });   // stays until changed;
-//   Input.SetTouches() clears them.
+//   Input.ClickMouse(0);     // press on the next frame (GetMouseButtonDown(0) true for that frame), release on the frame after it
+//   Input.PressKey(KeyCode.Space); Input.ReleaseKey(KeyCode.Space); Input.TapKey(KeyCode.Space)   // the same, for keys
 //   Input.deviceOrientation = DeviceOrientation.LandscapeRight;   // settable
 // EngineHost.Reset clears all of it.
 using System.Collections.Generic;
@@ -18,16 +14,13 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Space = 32, Mouse0 = 323
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -45,21 +38,15 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static int touchCount { get { return touchList.Length; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 
         // ---- host side ----
-        public static void PressMouse(int button = 0) { PressKey(KeyCode.Mouse0 + button); }
-        public static void ReleaseMouse(int button = 0) { ReleaseKey(KeyCode.Mouse0 + button); }
         public static void ClickMouse(int button = 0) { TapKey(KeyCode.Mouse0 + button); }
         public static void PressKey(KeyCode key) { queued.Add(new KeyValuePair<KeyCode, bool>(key, true)); }
         public static void ReleaseKey(KeyCode key) { queued.Add(new KeyValuePair<KeyCode, bool>(key, false)); }
         public static void TapKey(KeyCode key) { PressKey(key); ReleaseKey(key); }
-        public static void SetTouches(params Touch[] touches) { touchList = touches ?? new Touch[0]; }
 
         /// <summary>Start of a frame: applies the next queued press or release of each key (one change per key per frame).</summary>
         internal static void BeginFrame()

@@ -45,13 +45,11 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] bytes;
         public byte[] data { get { return bytes; } }
         public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
-        public bool isDone { get; internal set; }
-        public void Dispose() { }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
@@ -61,22 +59,19 @@ namespace UnityEngine.Networking
         public AssetBundle assetBundle { get; internal set; }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         readonly AsyncOperation op = new AsyncOperation();
         bool sent;
 
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+        public UnityWebRequest(string url, string method) { this.url = url; }
         public string url { get; set; }
-        public string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
         /// <summary>Set for network failures and HTTP status >= 400.</summary>
         public string error { get; private set; }
         /// <summary>True on a network failure only (HTTP error statuses show in responseCode), as in the engine era the code targets.</summary>
         public bool isError { get; private set; }
-        public bool isDone { get { return op.isDone; } }
-        public float downloadProgress { get { return op.isDone ? 1f : 0f; } }
 
         public static UnityWebRequest Get(string uri)
         {
@@ -86,7 +81,6 @@ namespace UnityEngine.Networking
         {
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() };
         }
-        public static UnityWebRequest GetAssetBundle(string uri, uint crc = 0) { return GetAssetBundle(uri, default(Hash128), crc); }
 
         [Obsolete("Use SendWebRequest.")]
         public AsyncOperation Send() { return SendWebRequest(); }
@@ -108,31 +102,22 @@ namespace UnityEngine.Networking
                         var leaf = url.TrimEnd('/');
                         ab.assetBundle = AssetBundle.FromList(h.text, leaf.Substring(leaf.LastIndexOf('/') + 1));
                     }
-                    h.isDone = true;
                 }
                 op.done = true;
             });
             return op;
         }
-        public void Abort() { }
-        public void Dispose() { }
     }
 }
 
 namespace UnityEngine
 {
     [Obsolete("Use UnityWebRequest.")]
-    public sealed class WWW : CustomYieldInstruction, IDisposable
+    public sealed class WWW : CustomYieldInstruction
     {
         readonly Networking.HttpFetch fetch;
-        public WWW(string url) { this.url = url; fetch = new Networking.HttpFetch(url, null); }
-        public string url { get; private set; }
-        public bool isDone { get { return fetch.done; } }
+        public WWW(string url) { fetch = new Networking.HttpFetch(url, null); }
         public override bool keepWaiting { get { return !fetch.done; } }
-        public string error { get { return fetch.done ? fetch.error : null; } }
-        public byte[] bytes { get { return fetch.done ? fetch.body : new byte[0]; } }
         public string text { get { return fetch.done ? System.Text.Encoding.UTF8.GetString(fetch.body) : ""; } }
-        public float progress { get { return fetch.done ? 1f : 0f; } }
-        public void Dispose() { }
     }
 }

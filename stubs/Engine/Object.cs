@@ -13,7 +13,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -30,8 +29,6 @@ namespace UnityEngine
         internal Object CloneAsset() { var c = (Object)MemberwiseClone(); c.id = System.Threading.Interlocked.Increment(ref lastId); return c; }
 
         public static void Destroy(Object obj) { Rt.QueueDestroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { Rt.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Rt.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -40,14 +37,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Rt.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Rt.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var o = (T)Rt.Clone(original, null);
-            var t = o is GameObject g ? g.transform : (o as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
-        public static Object Instantiate(Object original) { return Rt.Clone(original, null); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type)
@@ -79,12 +68,7 @@ namespace UnityEngine
         internal bool selfActive = true, isAsset, dontDestroy;
         internal string scene;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -93,11 +77,9 @@ namespace UnityEngine
             if (!asset) { scene = Rt.buildingScene; Rt.objects.Add(this); }
         }
 
-        public GameObject gameObject { get { return this; } }
         public Transform transform { get { return (Transform)components[0]; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) { return tag == t; }
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy
         {
@@ -134,7 +116,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default(T); }
-        public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c)) return c; return null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -159,11 +140,6 @@ namespace UnityEngine
             if (!inactive && !g.activeInHierarchy) return;
             l.AddRange(g.GetComponents<T>());
             foreach (var c in g.transform.children.ToArray()) Collect(c.gameObject, l, inactive);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
         }
 
         /// <summary>Active objects only; "a/b" matches an object b whose parent is named a ("/a/b": a is a root).</summary>
@@ -193,14 +169,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go?.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.tag == t; }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -225,13 +196,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Rt.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Rt.coroutines) if (c.owner == (object)this && c.routine == routine) c.done = true;
-        }
         public void StopAllCoroutines() { Rt.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { StartCoroutine(Rt.InvokeLater(this, methodName, time)); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -258,9 +224,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -272,10 +235,7 @@ namespace UnityEngine
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         /// <summary>Finds a child by name, or by a relative path "a/b".</summary>
         public Transform Find(string n)
@@ -291,7 +251,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, null)) p = null;
@@ -331,8 +290,6 @@ namespace UnityEngine
             s.Remove(this);
             s.Insert(Math.Max(0, Math.Min(index, s.Count)), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         internal void ReplaceWith(Transform t)
         {
@@ -348,10 +305,5 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect { get { var s = sizeDelta; return new Rect(-s.x * pivot.x, -s.y * pivot.y, s.x, s.y); } }
     }
 }

@@ -53,26 +53,15 @@ namespace UnityEngine
         /// <summary>Sends OnApplicationPause(paused) to every awake behaviour (the app going to / back from background).</summary>
         public static void Pause(bool paused) { Rt.Broadcast("OnApplicationPause", paused); }
 
-        /// <summary>Gives the components of go and its children blank placeholders for unset serialized references
-        /// (as a scene load does), then runs Awake/OnEnable for what is awake-able.</summary>
-        public static void FillPlaceholders(GameObject go)
-        {
-            Rt.defer++;
-            try { Rt.Fill(go, 0); }
-            finally { Rt.EndDefer(); }
-        }
-
         public static bool QuitRequested { get; internal set; }
         public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static float TimeScale { get; set; } = 10f;
         /// <summary>When true, Debug.Log lines are also written to the console.</summary>
         public static bool Echo { get; set; }
-        /// <summary>Every Debug.Log / LogWarning / LogError line (warnings and errors prefixed).</summary>
+        /// <summary>Every Debug.Log / LogError line (errors prefixed).</summary>
         public static readonly List<string> Logs = new List<string>();
         /// <summary>Exceptions thrown by messages, coroutines and tween callbacks (caught and logged, as the engine does).</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
-        /// <summary>URLs passed to Application.OpenURL.</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
     }
 
     internal static class Rt
@@ -81,7 +70,6 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
-        internal static readonly List<Action> endOfFrame = new List<Action>();
         internal static readonly List<Action> pollers = new List<Action>();
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static readonly List<string> loadedScenes = new List<string>();
@@ -93,13 +81,12 @@ namespace UnityEngine
         internal static void ResetAll()
         {
             foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear(); endOfFrame.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
             pollers.Clear(); builders.Clear(); loadedScenes.Clear(); pending.Clear();
             buildingScene = null; defer = 0; quitSent = false;
             EngineHost.QuitRequested = false;
             lock (EngineHost.Logs) EngineHost.Logs.Clear();
             EngineHost.Errors.Clear();
-            EngineHost.OpenedUrls.Clear();
             Time.Reset();
             Input.Clear();
             Resources.cache.Clear();
@@ -226,7 +213,6 @@ namespace UnityEngine
             foreach (var b in list)
                 if (!b.destroyed && b.started && b.isActiveAndEnabled) Send(b, "LateUpdate");
             ProcessDestroys();
-            foreach (var a in endOfFrame.ToArray()) { endOfFrame.Remove(a); a(); }
         }
 
         // ---- coroutines ----
@@ -554,8 +540,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -564,26 +548,10 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         internal static AsyncOperation Done() { return new AsyncOperation { done = true }; }
     }
 }
@@ -596,28 +564,13 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public bool isLoaded { get { return name != null && Rt.loadedScenes.Contains(name); } }
-        public bool IsValid() { return isLoaded; }
     }
 
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) { Rt.LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Rt.LoadScene(sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Rt.LoadScene(sceneName, mode);
-            return AsyncOperation.Done();
-        }
         [Obsolete("Use SceneManager.UnloadSceneAsync.")]
         public static bool UnloadScene(string sceneName) { return Rt.UnloadScene(sceneName, true); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            if (!Rt.UnloadScene(sceneName, false)) return null;
-            var op = new AsyncOperation();
-            Rt.endOfFrame.Add(() => op.done = true);
-            return op;
-        }
         public static Scene GetSceneByName(string name) { return new Scene { name = Rt.loadedScenes.Contains(name) ? name : null }; }
-        public static Scene GetActiveScene() { return new Scene { name = Rt.loadedScenes.Count > 0 ? Rt.loadedScenes[0] : null }; }
     }
 }

@@ -11,21 +11,16 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease
-    {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart,
-        InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc, InElastic, OutElastic,
-        InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce, Flash, InFlash, OutFlash, InOutFlash
-    }
+    public enum Ease { Linear, InSine, OutSine, OutQuad, InExpo, InBack, InOutBack, OutBounce }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, WorldAxisAdd }
 
     public abstract class Tween
     {
         internal float delay, duration, time;
         internal bool started, completed, killed, nested;
         internal Ease ease = Ease.OutQuad;
-        internal TweenCallback onComplete, onUpdate;
+        internal TweenCallback onComplete;
         internal object target;
 
         internal virtual float FullDuration { get { return delay + duration; } }
@@ -41,7 +36,6 @@ namespace DG.Tweening
                 if (!started) { started = true; Startup(); }
                 float local = Math.Min(t - delay, duration);
                 Apply(local);
-                onUpdate?.Invoke();
                 if (local >= duration) { completed = true; onComplete?.Invoke(); }
             }
             catch (Exception e) { completed = true; Rt.Report(e); }
@@ -111,7 +105,6 @@ namespace DG.Tweening
                 return p => setter(s + (endValue - s) * p);
             }));
         }
-        public static int KillAll(bool complete = false) { return Kill(null, complete); }
         /// <summary>Kills the running (not nested) tweens of target (all of them when target is null).</summary>
         public static int Kill(object target, bool complete = false)
         {
@@ -124,9 +117,7 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { if (!t.started) t.delay = delay; return t; }
 
         public static Sequence Append(this Sequence s, Tween t)
         {
@@ -139,11 +130,6 @@ namespace DG.Tweening
         {
             s.Add(s.lastAt, t, null);
             s.appendAt = Math.Max(s.appendAt, s.lastAt + t.FullDuration);
-            return s;
-        }
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
-        {
-            s.Add(atPosition, t, null);
             return s;
         }
         public static Sequence AppendInterval(this Sequence s, float interval)
@@ -167,14 +153,12 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        public static bool IsActive(this Tween t) { return !t.killed && !t.completed; }
         public static bool IsPlaying(this Tween t) { return !t.killed && !t.completed; }
         public static void Kill(this Tween t, bool complete = false)
         {
             if (complete && !t.killed) t.Goto(float.MaxValue);
             t.killed = true;
         }
-        public static void Complete(this Tween t) { t.Goto(float.MaxValue); }
     }
 
     public static class ShortcutExtensions
@@ -192,12 +176,8 @@ namespace DG.Tweening
 
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
         { return V3(t, duration, () => t.position, v => t.position = v, s => endValue); }
-        public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false)
-        { return V3(t, duration, () => t.position, v => t.position = v, s => With(s, 0, endValue)); }
         public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false)
         { return V3(t, duration, () => t.position, v => t.position = v, s => With(s, 1, endValue)); }
-        public static Tweener DOMoveZ(this Transform t, float endValue, float duration, bool snapping = false)
-        { return V3(t, duration, () => t.position, v => t.position = v, s => With(s, 2, endValue)); }
         public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
         { return V3(t, duration, () => t.localPosition, v => t.localPosition = v, s => endValue); }
         public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false)
@@ -206,12 +186,8 @@ namespace DG.Tweening
         { return V3(t, duration, () => t.localPosition, v => t.localPosition = v, s => With(s, 1, endValue)); }
         public static Tweener DOLocalMoveZ(this Transform t, float endValue, float duration, bool snapping = false)
         { return V3(t, duration, () => t.localPosition, v => t.localPosition = v, s => With(s, 2, endValue)); }
-        public static Tweener DOScale(this Transform t, Vector3 endValue, float duration)
-        { return V3(t, duration, () => t.localScale, v => t.localScale = v, s => endValue); }
         public static Tweener DOScale(this Transform t, float endValue, float duration)
         { return V3(t, duration, () => t.localScale, v => t.localScale = v, s => new Vector3(endValue, endValue, endValue)); }
-        public static Tweener DOScaleX(this Transform t, float endValue, float duration)
-        { return V3(t, duration, () => t.localScale, v => t.localScale = v, s => With(s, 0, endValue)); }
         public static Tweener DOScaleY(this Transform t, float endValue, float duration)
         { return V3(t, duration, () => t.localScale, v => t.localScale = v, s => With(s, 1, endValue)); }
 
@@ -231,12 +207,9 @@ namespace DG.Tweening
             {
                 var s = get();
                 var e = Quaternion.Euler(endValue);
-                var se = s.eulerAngles;
                 switch (mode)
                 {
                     case RotateMode.WorldAxisAdd: return p => set(Quaternion.Euler(endValue * p) * s);
-                    case RotateMode.LocalAxisAdd: return p => set(s * Quaternion.Euler(endValue * p));
-                    case RotateMode.FastBeyond360: return p => set(Quaternion.Euler(Vector3.LerpUnclamped(se, endValue, p)));
                     default: return p => set(Quaternion.Slerp(s, e, p));
                 }
             }), target);
@@ -254,10 +227,6 @@ namespace DG.Tweening
         { return F(target, duration, () => target.alpha, a => target.alpha = a, endValue); }
         public static Tweener DOFade(this UnityEngine.UI.Graphic target, float endValue, float duration)
         { return F(target, duration, () => target.color.a, a => { var c = target.color; c.a = a; target.color = c; }, endValue); }
-        public static Tweener DOColor(this UnityEngine.UI.Graphic target, Color endValue, float duration)
-        {
-            return DOTween.Play(new Tweener(duration, () => { var s = target.color; return p => target.color = Color.Lerp(s, endValue, p); }), target);
-        }
 
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
     }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase { }
 
@@ -14,27 +13,11 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         /// <summary>Calls every listener; an exception in one is logged and reported like the engine does.</summary>
         public void Invoke()
         {
             foreach (var c in calls.ToArray())
                 try { c(); } catch (Exception e) { Rt.Report(e); }
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke(T0 arg0)
-        {
-            foreach (var c in calls.ToArray())
-                try { c(arg0); } catch (Exception e) { Rt.Report(e); }
         }
     }
 }
@@ -53,7 +36,6 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
         public Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
@@ -62,7 +44,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
         /// <summary>Sizes the RectTransform to the sprite (100x100 for the stand-in's blank sprites).</summary>
         public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height); }
     }
@@ -70,7 +51,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Selectable : EventSystems.UIBehaviour
@@ -87,8 +67,6 @@ namespace UnityEngine.UI
     public class LayoutElement : EventSystems.UIBehaviour
     {
         public float preferredWidth { get; set; } = -1f;
-        public float preferredHeight { get; set; } = -1f;
-        public bool ignoreLayout { get; set; }
     }
 }
 
