@@ -70,7 +70,8 @@ public static class Boot
         return Child(parent.transform, name);
     }
 
-    static GameObject Child(Transform parent, string name)
+    /// <summary>A new object under parent; the scene builders use it too.</summary>
+    internal static GameObject Child(Transform parent, string name)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
@@ -78,7 +79,7 @@ public static class Boot
     }
 
     /// <summary>Sets a serialized field the way the inspector does, private ones too.</summary>
-    static void Set(object target, string field, object value)
+    internal static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }

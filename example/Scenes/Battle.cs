@@ -1,4 +1,3 @@
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,59 +16,59 @@ public static partial class SceneTable
         var entrantUIs = new CanvasGroup[4];
         for (int i = 0; i < entrantUIs.Length; i++)
         {
-            entrantUIs[i] = BattleChild(canvas.transform, "EntrantUI" + i).AddComponent<CanvasGroup>();
-            BattleChild(entrantUIs[i].transform, "AI").SetActive(false);
+            entrantUIs[i] = Boot.Child(canvas.transform, "EntrantUI" + i).AddComponent<CanvasGroup>();
+            Boot.Child(entrantUIs[i].transform, "AI").SetActive(false);
         }
         var entrants = new GameObject("Entrants").AddComponent<EntrantManager>();
-        BattleSet(entrants, "entrantUIs", entrantUIs);
-        BattleSet(entrants, "turnEndButton", BattleChild(canvas.transform, "TurnEndButton").AddComponent<Button>().transform);
+        Boot.Set(entrants, "entrantUIs", entrantUIs);
+        Boot.Set(entrants, "turnEndButton", Boot.Child(canvas.transform, "TurnEndButton").AddComponent<Button>().transform);
 
-        BattleChild(canvas.transform, "skipbtn").AddComponent<Button>();
+        Boot.Child(canvas.transform, "skipbtn").AddComponent<Button>();
         for (int i = 1; i <= 3; i++)
         {
-            BattleChild(canvas.transform, "Deck" + i).AddComponent<Button>();
+            Boot.Child(canvas.transform, "Deck" + i).AddComponent<Button>();
         }
 
-        var talk = BattleChild(canvas.transform, "TalkChara").AddComponent<CharaTalk>();
-        BattleSet(talk, "canvasGroup", talk.gameObject.AddComponent<CanvasGroup>());
-        BattleSet(talk, "charaName", BattleChild(talk.transform, "Name").AddComponent<Text>());
-        BattleSet(talk, "message", BattleChild(talk.transform, "Message").AddComponent<Text>());
+        var talk = Boot.Child(canvas.transform, "TalkChara").AddComponent<CharaTalk>();
+        Boot.Set(talk, "canvasGroup", talk.gameObject.AddComponent<CanvasGroup>());
+        Boot.Set(talk, "charaName", Boot.Child(talk.transform, "Name").AddComponent<Text>());
+        Boot.Set(talk, "message", Boot.Child(talk.transform, "Message").AddComponent<Text>());
 
         // the templates the pool clones
         var prefabs = new GameObject("BattlePrefabs");
         prefabs.SetActive(false);
-        var damage = BattleChild(prefabs.transform, "DamageNum").AddComponent<DamageNum>();
-        BattleSet(damage, "num", BattleChild(damage.transform, "Num").AddComponent<Text>());
-        var pool = BattleChild(canvas.transform, "CardPool").AddComponent<CardPoolManager>();
-        BattleSet(pool, "cardPrefab", BattleChild(prefabs.transform, "Card").AddComponent<Card>());
-        BattleSet(pool, "damagePrefab", damage);
+        var damage = Boot.Child(prefabs.transform, "DamageNum").AddComponent<DamageNum>();
+        Boot.Set(damage, "num", Boot.Child(damage.transform, "Num").AddComponent<Text>());
+        var pool = Boot.Child(canvas.transform, "CardPool").AddComponent<CardPoolManager>();
+        Boot.Set(pool, "cardPrefab", Boot.Child(prefabs.transform, "Card").AddComponent<Card>());
+        Boot.Set(pool, "damagePrefab", damage);
 
         var selector = BuildCardSelector(canvas.transform);
 
-        var counts = BattleChild(canvas.transform, "DiceCountInfo").AddComponent<DiceCountInfo>();
-        BattleSet(counts, "canvasGroup", counts.gameObject.AddComponent<CanvasGroup>());
+        var counts = Boot.Child(canvas.transform, "DiceCountInfo").AddComponent<DiceCountInfo>();
+        Boot.Set(counts, "canvasGroup", counts.gameObject.AddComponent<CanvasGroup>());
         var colors = new DiceCount[5];
         for (int i = 0; i < colors.Length; i++)
         {
-            var color = BattleChild(counts.transform, "Color" + (i + 1));
+            var color = Boot.Child(counts.transform, "Color" + (i + 1));
             colors[i] = new DiceCount();
-            colors[i].Text = BattleChild(color.transform, "Count").AddComponent<TextMeshProUGUI>();
-            colors[i].Dice = BattleChild(color.transform, "Dice").AddComponent<Image>();
-            BattleSet(colors[i], "dice", colors[i].Dice.gameObject);
+            colors[i].Text = Boot.Child(color.transform, "Count").AddComponent<TextMeshProUGUI>();
+            colors[i].Dice = Boot.Child(color.transform, "Dice").AddComponent<Image>();
+            Boot.Set(colors[i], "dice", colors[i].Dice.gameObject);
         }
-        BattleSet(counts, "diceContInfos", colors);
+        Boot.Set(counts, "diceContInfos", colors);
 
         var controller = new GameObject("BattleController").AddComponent<BattleController>();
-        BattleSet(controller, "cardSelector", selector);
-        BattleSet(controller, "diceCountInfo", counts);
-        BattleSet(controller, "uiEffectCamera", BattleChild(controller.transform, "UIEffectCamera").AddComponent<Camera>());
-        BattleSet(controller, "entrantManager", entrants);
-        var cardEffect = BattleChild(controller.transform, "TutorialCardEffect");
+        Boot.Set(controller, "cardSelector", selector);
+        Boot.Set(controller, "diceCountInfo", counts);
+        Boot.Set(controller, "uiEffectCamera", Boot.Child(controller.transform, "UIEffectCamera").AddComponent<Camera>());
+        Boot.Set(controller, "entrantManager", entrants);
+        var cardEffect = Boot.Child(controller.transform, "TutorialCardEffect");
         cardEffect.SetActive(false);
-        BattleSet(controller, "tutorialCardEffect", cardEffect.transform);
-        var markEffect = BattleChild(controller.transform, "TutorialMarkEffect");
+        Boot.Set(controller, "tutorialCardEffect", cardEffect.transform);
+        var markEffect = Boot.Child(controller.transform, "TutorialMarkEffect");
         markEffect.SetActive(false);
-        BattleSet(controller, "tutorialMarkEffect", markEffect.transform);
+        Boot.Set(controller, "tutorialMarkEffect", markEffect.transform);
     }
 
     /// <summary>
@@ -77,66 +76,53 @@ public static partial class SceneTable
     /// </summary>
     static CardSelector BuildCardSelector(Transform canvas)
     {
-        var selector = BattleChild(canvas, "CardSelector").AddComponent<CardSelector>();
+        var selector = Boot.Child(canvas, "CardSelector").AddComponent<CardSelector>();
         foreach (string text in new[] { "Title", "Caption", "Counter" })
         {
-            BattleSet(selector, text, BattleChild(selector.transform, text).AddComponent<TextMeshProUGUI>());
+            Boot.Set(selector, text, Boot.Child(selector.transform, text).AddComponent<TextMeshProUGUI>());
         }
-        var upDown = BattleChild(selector.transform, "UpDownButton");
-        BattleSet(selector, "UpDownButton", upDown.AddComponent<Image>());
+        var upDown = Boot.Child(selector.transform, "UpDownButton");
+        Boot.Set(selector, "UpDownButton", upDown.AddComponent<Image>());
         upDown.AddComponent<Button>().onClick.AddListener(selector.OnUpDownButton);
-        var left = BattleChild(selector.transform, "LeftButton").AddComponent<Button>();
+        var left = Boot.Child(selector.transform, "LeftButton").AddComponent<Button>();
         left.onClick.AddListener(selector.OnLeftButton);
-        BattleSet(selector, "LeftButton", left);
-        var right = BattleChild(selector.transform, "RightButton").AddComponent<Button>();
+        Boot.Set(selector, "LeftButton", left);
+        var right = Boot.Child(selector.transform, "RightButton").AddComponent<Button>();
         right.onClick.AddListener(selector.OnRightButton);
-        BattleSet(selector, "RightButton", right);
-        var ok = BattleChild(selector.transform, "OKButton").AddComponent<Button>();
+        Boot.Set(selector, "RightButton", right);
+        var ok = Boot.Child(selector.transform, "OKButton").AddComponent<Button>();
         ok.onClick.AddListener(selector.OnOKButton);
-        BattleSet(selector, "OKButton", ok);
+        Boot.Set(selector, "OKButton", ok);
 
         var slots = new SelectCard[6];
         for (int i = 0; i < slots.Length; i++)
         {
             int idx = i;
-            var slot = BattleChild(selector.transform, "Slot" + i);
+            var slot = Boot.Child(selector.transform, "Slot" + i);
             slot.AddComponent<Button>().onClick.AddListener(() => selector.OnSelectButton(idx));
             slots[i] = new SelectCard();
             slots[i].layoutElement = slot.AddComponent<LayoutElement>();
-            slots[i].Scaler = BattleChild(slot.transform, "Scaler").AddComponent<RectTransform>();
-            slots[i].Check = BattleChild(slot.transform, "Check").AddComponent<SpriteRenderer>();
+            slots[i].Scaler = Boot.Child(slot.transform, "Scaler").AddComponent<RectTransform>();
+            slots[i].Check = Boot.Child(slot.transform, "Check").AddComponent<SpriteRenderer>();
         }
-        BattleSet(selector, "SelectCards", slots);
+        Boot.Set(selector, "SelectCards", slots);
 
         var choices = new GameObject[2];
         var choiceTexts = new TextMeshProUGUI[2];
         for (int i = 0; i < choices.Length; i++)
         {
-            choices[i] = BattleChild(selector.transform, "Choice" + i);
+            choices[i] = Boot.Child(selector.transform, "Choice" + i);
             choiceTexts[i] = choices[i].AddComponent<TextMeshProUGUI>();
         }
-        BattleSet(selector, "ChoicesObj", choices);
-        BattleSet(selector, "ChoicesText", choiceTexts);
+        Boot.Set(selector, "ChoicesObj", choices);
+        Boot.Set(selector, "ChoicesText", choiceTexts);
         var dice = new Image[5];
         for (int i = 0; i < dice.Length; i++)
         {
-            dice[i] = BattleChild(selector.transform, "Dice" + i).AddComponent<Image>();
+            dice[i] = Boot.Child(selector.transform, "Dice" + i).AddComponent<Image>();
         }
-        BattleSet(selector, "DiceImages", dice);
-        BattleSet(selector, "DontTouch", BattleChild(selector.transform, "DontTouch"));
+        Boot.Set(selector, "DiceImages", dice);
+        Boot.Set(selector, "DontTouch", Boot.Child(selector.transform, "DontTouch"));
         return selector;
-    }
-
-    static GameObject BattleChild(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    /// <summary>Sets a serialized field the way the inspector does.</summary>
-    static void BattleSet(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

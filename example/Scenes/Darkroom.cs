@@ -12,14 +12,14 @@ public static partial class SceneTable
     {
         var dr = new GameObject("DarkroomController").AddComponent<DarkroomController>();
         var t = dr.transform;
-        dr.ULIAP = ScreenPart<ULIAP>(t, "ULIAP");
+        dr.ULIAP = Boot.Child(t, "ULIAP").AddComponent<ULIAP>();
         new GameObject("CardPoolManager").AddComponent<CardPoolManager>();
 
-        dr.uiCanvasGroup = ScreenPart<CanvasGroup>(t, "UI");
+        dr.uiCanvasGroup = Boot.Child(t, "UI").AddComponent<CanvasGroup>();
         dr.RealMoneyItems = new RealMoneyItem[4];
         for (int i = 0; i < dr.RealMoneyItems.Length; i++)
         {
-            dr.RealMoneyItems[i] = ScreenPart<RealMoneyItem>(dr.uiCanvasGroup.transform, "Item" + i);
+            dr.RealMoneyItems[i] = Boot.Child(dr.uiCanvasGroup.transform, "Item" + i).AddComponent<RealMoneyItem>();
         }
 
         dr.CardObjects = new GameObject("CardObjects");
@@ -28,25 +28,25 @@ public static partial class SceneTable
         dr.RareCardEffects = new ParticleSystem[5];
         for (int i = 0; i < 5; i++)
         {
-            dr.GachaCards[i] = ScreenPart<Card>(dr.CardObjects.transform, "Card" + i);
-            dr.RareCardEffects[i] = ScreenPart<ParticleSystem>(dr.GachaCards[i].transform, "RareEffect");
+            dr.GachaCards[i] = Boot.Child(dr.CardObjects.transform, "Card" + i).AddComponent<Card>();
+            dr.RareCardEffects[i] = Boot.Child(dr.GachaCards[i].transform, "RareEffect").AddComponent<ParticleSystem>();
         }
         dr.CaseParticleEffects = new ParticleSystem[4];
         dr.CaseOpenEffects = new ParticleSystem[4];
         for (int i = 0; i < 4; i++)
         {
-            dr.CaseParticleEffects[i] = ScreenPart<ParticleSystem>(t, "CaseParticle" + i);
-            dr.CaseOpenEffects[i] = ScreenPart<ParticleSystem>(t, "CaseOpen" + i);
+            dr.CaseParticleEffects[i] = Boot.Child(t, "CaseParticle" + i).AddComponent<ParticleSystem>();
+            dr.CaseOpenEffects[i] = Boot.Child(t, "CaseOpen" + i).AddComponent<ParticleSystem>();
         }
 
-        dr.PackOpenAnimator = ScreenPart<Animator>(t, "GachaPack");
-        dr.CameraAnimator = ScreenPart<Animator>(t, "GachaCamera");
-        dr.CardsAnimator = ScreenPart<Animator>(t, "GachaCards");
+        dr.PackOpenAnimator = Boot.Child(t, "GachaPack").AddComponent<Animator>();
+        dr.CameraAnimator = Boot.Child(t, "GachaCamera").AddComponent<Animator>();
+        dr.CardsAnimator = Boot.Child(t, "GachaCards").AddComponent<Animator>();
         dr.PackOpenAnimator.gameObject.AddComponent<LotAnimationEvent>();
         dr.CameraAnimator.gameObject.AddComponent<LotAnimationEvent>();
         dr.CardsAnimator.gameObject.AddComponent<LotAnimationEvent>();
 
-        dr.LotCardViewer = ScreenPart<LotCardViewer>(t, "LotCardViewer");
+        dr.LotCardViewer = Boot.Child(t, "LotCardViewer").AddComponent<LotCardViewer>();
         dr.LotCardViewer.gameObject.SetActive(false);
     }
 }

@@ -11,8 +11,8 @@ public static partial class SceneTable
         string[] colors = { "White", "Green", "Blue", "Red", "Yellow" };
         for (int i = 0; i < texts.Length; i++)
         {
-            texts[i] = ScreenPart<Text>(ctrl.transform, "Chaosium" + colors[i]);
+            texts[i] = Boot.Child(ctrl.transform, "Chaosium" + colors[i]).AddComponent<Text>();
         }
-        ScreenField(ctrl, "chaosiumTexts", texts);
+        Boot.Set(ctrl, "chaosiumTexts", texts);
     }
 }

@@ -12,10 +12,10 @@ public static partial class SceneTable
         var ctrl = new GameObject("DeckSelectController").AddComponent<DeckSelectController>();
         var list = new GameObject("DeckList");
         list.transform.SetParent(ctrl.transform, false);
-        var entry = ScreenPart<DeckSelectDeck>(ctrl.transform, "Deck");
-        ScreenPart<Button>(entry.transform, "EditButton").gameObject.AddComponent<DeckSelectButton>();
+        var entry = Boot.Child(ctrl.transform, "Deck").AddComponent<DeckSelectDeck>();
+        Boot.Child(entry.transform, "EditButton").AddComponent<Button>().gameObject.AddComponent<DeckSelectButton>();
         entry.gameObject.SetActive(false);
-        ScreenField(ctrl, "deckTemplate", entry);
-        ScreenField(ctrl, "deckList", list.transform);
+        Boot.Set(ctrl, "deckTemplate", entry);
+        Boot.Set(ctrl, "deckList", list.transform);
     }
 }

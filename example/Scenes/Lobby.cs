@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,21 +12,7 @@ public static partial class SceneTable
         var go = new GameObject("LobbyController");
         var lobby = go.AddComponent<LobbyController>();
         go.AddComponent<UrlReceiver>();
-        ScreenPart<OptionManager>(go.transform, "Option");
-        ScreenPart<Button>(go.transform, "DarkroomButton").onClick.AddListener(lobby.OnButtonGoDarkroom);
-    }
-
-    /// <summary>A child object carrying a T.</summary>
-    static T ScreenPart<T>(Transform parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
-    }
-
-    /// <summary>Sets a serialized field the way the inspector does, private ones too.</summary>
-    static void ScreenField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        Boot.Child(go.transform, "Option").AddComponent<OptionManager>();
+        Boot.Child(go.transform, "DarkroomButton").AddComponent<Button>().onClick.AddListener(lobby.OnButtonGoDarkroom);
     }
 }
