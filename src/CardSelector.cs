@@ -236,7 +236,6 @@ public class CardSelector : MonoBehaviour
         RightButton.gameObject.SetActive(!(pageMax == 0));
 
         RestCards = SelectCards[SelectCards.Length - 1];
-        RestCards.layoutElement.preferredWidth = 0;
         RestCards.Scaler.transform.localScale = Vector3.zero;
 
         for (int i = 0; i < SelectCards.Length; ++i)
@@ -253,6 +252,8 @@ public class CardSelector : MonoBehaviour
                 SelectCards[i].layoutElement.gameObject.SetActive(false);
             }
         }
+        // After the loop, so the spare slot stays hidden at zero width while active.
+        RestCards.layoutElement.preferredWidth = 0;
     }
 
     public bool IsAddSelect(bool bAdd = true)
@@ -363,13 +364,14 @@ public class CardSelector : MonoBehaviour
 
         Caption.text = ConstPhrase.GetSelectPhrase(powerID, may, must);
 
+        // Cleared before InitChoices, whose preselect request holds the lock until its reply.
+        bServerWaiting = false;
         InitChoices(texts);
 
         UpDownButton.sprite = DownButtonSprite;
+        bUp = true;
         // A near-zero tween snaps the panel to its raised position.
         transform.DOLocalMoveY(UpPos, 0.01f);
-
-        bServerWaiting = false;
 
         // パネル表示
         gameObject.SetActive(true);
@@ -394,6 +396,7 @@ public class CardSelector : MonoBehaviour
         InitDice(colors);
 
         UpDownButton.sprite = DownButtonSprite;
+        bUp = true;
         transform.DOLocalMoveY(UpPos, 0.01f);
 
         bServerWaiting = false;
@@ -421,6 +424,7 @@ public class CardSelector : MonoBehaviour
         Init(ids);
 
         UpDownButton.sprite = DownButtonSprite;
+        bUp = true;
         transform.DOLocalMoveY(UpPos, 0.01f);
 
         bServerWaiting = false;
@@ -497,7 +501,7 @@ public class CardSelector : MonoBehaviour
         {
             ClearCardCheck(SelectCards[idx].ID, SelectCards[idx].idx);
         }
-        else if (must == 1 && selectedCount == must)
+        else if (must == 1 && may == 1 && selectedCount == must)
         {
             ClearCardCheck(allCardIds[selectedIndexis[0]], selectedIndexis[0]);
             SelectCardCheck(SelectCards[idx].ID, SelectCards[idx].idx);
@@ -604,6 +608,11 @@ public class CardSelector : MonoBehaviour
         {
             // Select() toggles, so the same call both checks and unchecks a slot.
             SelectCards[index].Select();
+        }
+        else
+        {
+            // A position paged off the row (the one a swap clears) has no slot to uncheck.
+            AddSelect(-1);
         }
 
         bServerWaiting = false;

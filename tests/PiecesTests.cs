@@ -51,49 +51,44 @@ public class PiecesTests : System.IDisposable
         var server = BattleServer.Instance;
         var ok = selector.transform.Find("OKButton").GetComponent<Button>();
         var counter = selector.transform.Find("Counter").GetComponent<TextMeshProUGUI>();
-        System.Action<int> tap = i => selector.transform.Find("Slot" + i).GetComponent<Button>().onClick.Invoke();
         System.Func<int, bool> check = i => selector.transform.Find("Slot" + i + "/Check").GetComponent<SpriteRenderer>().sprite == selector.CheckSprite;
+        // a button pressed, then frames until its answer (or its page move) has shown
+        System.Action<string, System.Func<bool>> press = (name, shown) =>
+        {
+            selector.transform.Find(name).GetComponent<Button>().onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(shown));
+        };
 
+        // the stand-in starts no pick of its own, so its start event is given here
         server.ScEntrantStartTmpSelectFromHandEvent(Hand, 2, 1, 0);
         Assert.True(EngineHost.RunUntil(() => BattleController.Instance.IsCardSelectorOpened));
         Assert.Equal("0/2", counter.text);
         Assert.False(ok.interactable);
 
-        // each pick shows once the server's answer comes back
-        tap(0);
-        server.ScEntrantSelectTmpCardSuccessEvent(1, 0);
-        Frames(0.1f);
-        Assert.Equal("1/2", counter.text);
+        // each pick shows once the server's answer comes back; with must 1 a second pick adds
+        press("Slot0", () => counter.text == "1/2");
         Assert.True(ok.interactable);
-        tap(2);
-        server.ScEntrantSelectTmpCardSuccessEvent(5, 2);
-        Frames(0.1f);
+        press("Slot2", () => counter.text == "2/2");
+        Assert.True(check(0) && check(2));
         // at may a further answer checks nothing more
         server.ScEntrantSelectTmpCardSuccessEvent(5, 3);
         Frames(0.1f);
         Assert.Equal("2/2", counter.text);
         Assert.False(check(3));
-        tap(0);
-        server.ScEntrantClearTmpCardSuccessEvent(1, 0);
-        Frames(0.1f);
-        Assert.Equal("1/2", counter.text);
+        press("Slot0", () => counter.text == "1/2");
 
-        server.ScEntrantFinishTmpAction(0);
+        ok.onClick.Invoke();
         Assert.True(EngineHost.RunUntil(() => !BattleController.Instance.IsCardSelectorOpened));
 
-        // with may 1 a second pick swaps the first out
-        server.ScEntrantStartTmpSelectFromHandEvent(Hand, 1, 1, 0);
+        // with may 1 a second pick swaps the first out, also once the first is paged off the row
+        server.ScEntrantStartTmpSelectFromHandEvent(new[] { 1, 1, 5, 5, 6, 6, 1 }, 1, 1, 0);
         Assert.True(EngineHost.RunUntil(() => BattleController.Instance.IsCardSelectorOpened));
-        tap(0);
-        server.ScEntrantSelectTmpCardSuccessEvent(1, 0);
-        Frames(0.1f);
-        tap(4);
-        server.ScEntrantClearTmpCardSuccessEvent(1, 0);
-        server.ScEntrantSelectTmpCardSuccessEvent(6, 4);
-        Frames(0.1f);
+        press("Slot0", () => check(0));
+        press("RightButton", () => !check(0));
+        press("Slot4", () => check(4));
         Assert.Equal("1/1", counter.text);
+        press("LeftButton", () => !check(4));
         Assert.False(check(0));
-        Assert.True(check(4));
     }
 
     [Fact]

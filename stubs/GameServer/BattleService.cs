@@ -3,6 +3,7 @@
 // room's supply, and answers the player's moves by plain rules: a card the player holds may be
 // put on a table slot's pile; at the turn's end each pile hits its slot's monster with its cards'
 // BP, a monster brought to 0 hp gives its price in shards; the game ends after the stage's turns.
+// In the selection panel a position is picked once and cleared only while picked.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +35,8 @@ namespace GameServer {
 			public int[] Slots = new int[SlotNum];
 			public int[] SlotHp = new int[SlotNum];
 			public List<int>[] Piles = { new List<int> (), new List<int> (), new List<int> () };
+			/// <summary>The positions picked in the selection panel, until it is finished.</summary>
+			public List<int> Picked = new List<int> ();
 		}
 
 		static Dictionary<int, CardRow> cards;
@@ -70,7 +73,25 @@ namespace GameServer {
 				if (b.Phase == Phase.Play)
 					EndTurn (s, b);
 				break;
+			case CS.ENTRANT_SELECT_TMP_CARD:
+			case CS.ENTRANT_CLEAR_TMP_CARD:
+				Pick (s, b, code == CS.ENTRANT_SELECT_TMP_CARD, r.Int (), r.Int ());
+				break;
+			case CS.ENTRANT_FINISH_TMP_SELECT_CARD:
+				b.Picked.Clear ();
+				s.Send ("ScEntrantFinishTmpAction", 0);
+				break;
 			}
+		}
+
+		/// <summary>A position not picked yet can be picked, and only a picked one cleared.</summary>
+		void Pick (Session s, Battle b, bool select, int cardId, int index) {
+			bool ok = b.Picked.Contains (index) != select;
+			if (ok && select)
+				b.Picked.Add (index);
+			else if (ok)
+				b.Picked.Remove (index);
+			s.Send ((select ? "ScEntrantSelectTmpCard" : "ScEntrantClearTmpCard") + (ok ? "SuccessEvent" : "FailureEvent"), cardId, index);
 		}
 
 		/// <summary>A game left before its end ends its room too, so its player can match again.</summary>
