@@ -134,6 +134,8 @@ public class Dice : MonoBehaviour, IInputGesture
 		// Starts three faces away, wrapped to 0..5. E.g. colour 4 starts on 1.
 		int c = (int)Mathf.Repeat(color + 3f, 6);
 		SetFrontFaceColor(c);
+		// SetFrontFaceColor sets Color to that starting face; the die lands on color.
+		Color = color;
 		// Up to 3600° per axis; angles wrap, so this is just a random orientation.
 		transform.eulerAngles = new Vector3(UnityEngine.Random.value * 3600, UnityEngine.Random.value * 3600, UnityEngine.Random.value * 3600);
 		//描画を再開

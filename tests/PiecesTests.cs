@@ -138,4 +138,13 @@ public class PiecesTests : System.IDisposable
         Frames(1.2f);
         Assert.Equal(1f, group.alpha, 3);
     }
+
+    [Fact]
+    public void ARolledDieKeepsTheColourItLandsOn()
+    {
+        TestHost.FreshEngine();
+        var dice = new GameObject("Dice").AddComponent<Dice>();
+        dice.GetRollSequence(2, Vector3.zero, Vector3.one, Vector3.one);
+        Assert.Equal(2, dice.Color);
+    }
 }
