@@ -44,6 +44,13 @@ public class AssetBundleDownloader: MonoBehaviour
         // 使いそうなアセットバンドルのサイズ再チェック
         WWW www = new WWW(assetBundleURL + "AssetBundleHashs.txt");
         yield return www;
+        if (www.error != null)
+        {
+            // Without the list no pack can be checked or loaded: as when the server-info XML
+            // cannot be had, the alert quits, and the boot goes no further.
+            Alerter.Instance.Show(ConstPhrase.NetworkNonConnect, Application.Quit);
+            while (true) yield return null;
+        }
         List<string> urlList = new List<string>();
         List<string> hashList = new List<string>();
 
@@ -128,9 +135,10 @@ public class AssetBundleDownloader: MonoBehaviour
 
             while (!ao.isDone) yield return null;
             // Storing the hash under the pack path makes the check above treat this pack as
-            // current on the next start.
-            PlayerPrefs.SetString(updateURLList[i], updateHashList[i]);
+            // current on the next start; a failed download is not stored, so it is fetched again.
+            if (string.IsNullOrEmpty(download.error)) PlayerPrefs.SetString(updateURLList[i], updateHashList[i]);
             loading.IncCount();
+            download.Dispose();
         }
 
         yield return null;
@@ -209,25 +217,23 @@ public class AssetBundleDownloader: MonoBehaviour
             DownloadHandlerAssetBundle dhab6 = (DownloadHandlerAssetBundle)download6.downloadHandler;
             DownloadHandlerAssetBundle dhab7 = (DownloadHandlerAssetBundle)download7.downloadHandler;
             DownloadHandlerAssetBundle dhab8 = (DownloadHandlerAssetBundle)download8.downloadHandler;
-            if (dhab1 == null || dhab1.assetBundle == null || dhab2 == null || dhab2.assetBundle == null ||
-                dhab3 == null || dhab3.assetBundle == null || dhab4 == null || dhab4.assetBundle == null ||
-                dhab5 == null || dhab5.assetBundle == null || dhab6 == null || dhab6.assetBundle == null ||
-                dhab7 == null || dhab7.assetBundle == null || dhab8 == null || dhab8.assetBundle == null) continue;
 
             // This loads the asset named by the bundle path together with its sub-assets, so
-            // sliced sprites come back as separate Sprite objects.
-            var abr1 = dhab1.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 0].path);
-            var abr2 = dhab2.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 1].path);
-            var abr3 = dhab3.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 2].path);
-            var abr4 = dhab4.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 3].path);
-            var abr5 = dhab5.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 4].path);
-            var abr6 = dhab6.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 5].path);
-            var abr7 = dhab7.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 6].path);
-            var abr8 = dhab8.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 7].path);
+            // sliced sprites come back as separate Sprite objects. A bundle that failed has no
+            // request, and only its own sprites are missing.
+            var abr1 = dhab1 == null || dhab1.assetBundle == null ? null : dhab1.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 0].path);
+            var abr2 = dhab2 == null || dhab2.assetBundle == null ? null : dhab2.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 1].path);
+            var abr3 = dhab3 == null || dhab3.assetBundle == null ? null : dhab3.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 2].path);
+            var abr4 = dhab4 == null || dhab4.assetBundle == null ? null : dhab4.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 3].path);
+            var abr5 = dhab5 == null || dhab5.assetBundle == null ? null : dhab5.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 4].path);
+            var abr6 = dhab6 == null || dhab6.assetBundle == null ? null : dhab6.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 5].path);
+            var abr7 = dhab7 == null || dhab7.assetBundle == null ? null : dhab7.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 6].path);
+            var abr8 = dhab8 == null || dhab8.assetBundle == null ? null : dhab8.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i + 7].path);
 
-            while (!abr1.isDone | !abr2.isDone | !abr3.isDone | !abr4.isDone | !abr5.isDone | !abr6.isDone | !abr7.isDone | !abr8.isDone) yield return null;
+            while ((abr1 != null && !abr1.isDone) | (abr2 != null && !abr2.isDone) | (abr3 != null && !abr3.isDone) | (abr4 != null && !abr4.isDone) |
+                   (abr5 != null && !abr5.isDone) | (abr6 != null && !abr6.isDone) | (abr7 != null && !abr7.isDone) | (abr8 != null && !abr8.isDone)) yield return null;
 
-            UnityEngine.Object[] os = abr1.allAssets;
+            UnityEngine.Object[] os = abr1 == null ? new UnityEngine.Object[0] : abr1.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -235,7 +241,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr2.allAssets;
+            os = abr2 == null ? new UnityEngine.Object[0] : abr2.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -243,7 +249,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr3.allAssets;
+            os = abr3 == null ? new UnityEngine.Object[0] : abr3.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -251,7 +257,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr4.allAssets;
+            os = abr4 == null ? new UnityEngine.Object[0] : abr4.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -259,7 +265,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr5.allAssets;
+            os = abr5 == null ? new UnityEngine.Object[0] : abr5.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -267,7 +273,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr6.allAssets;
+            os = abr6 == null ? new UnityEngine.Object[0] : abr6.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -275,7 +281,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr7.allAssets;
+            os = abr7 == null ? new UnityEngine.Object[0] : abr7.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -283,7 +289,7 @@ public class AssetBundleDownloader: MonoBehaviour
                     SpriteList.Add(o as Sprite);
                 }
             }
-            os = abr8.allAssets;
+            os = abr8 == null ? new UnityEngine.Object[0] : abr8.allAssets;
             foreach (UnityEngine.Object o in os)
             {
                 if (o is Sprite)
@@ -293,14 +299,22 @@ public class AssetBundleDownloader: MonoBehaviour
             }
             // Unload(false) frees the bundle data but keeps the loaded sprites alive, since
             // SpriteList still refers to them.
-            dhab1.assetBundle.Unload(false);
-            dhab2.assetBundle.Unload(false);
-            dhab3.assetBundle.Unload(false);
-            dhab4.assetBundle.Unload(false);
-            dhab5.assetBundle.Unload(false);
-            dhab6.assetBundle.Unload(false);
-            dhab7.assetBundle.Unload(false);
-            dhab8.assetBundle.Unload(false);
+            if (abr1 != null) dhab1.assetBundle.Unload(false);
+            if (abr2 != null) dhab2.assetBundle.Unload(false);
+            if (abr3 != null) dhab3.assetBundle.Unload(false);
+            if (abr4 != null) dhab4.assetBundle.Unload(false);
+            if (abr5 != null) dhab5.assetBundle.Unload(false);
+            if (abr6 != null) dhab6.assetBundle.Unload(false);
+            if (abr7 != null) dhab7.assetBundle.Unload(false);
+            if (abr8 != null) dhab8.assetBundle.Unload(false);
+            download1.Dispose();
+            download2.Dispose();
+            download3.Dispose();
+            download4.Dispose();
+            download5.Dispose();
+            download6.Dispose();
+            download7.Dispose();
+            download8.Dispose();
         }
 
 
@@ -313,7 +327,7 @@ public class AssetBundleDownloader: MonoBehaviour
 
             while (!ao1.isDone) yield return null;
             var dhab1 = (DownloadHandlerAssetBundle)download1.downloadHandler;
-            if (dhab1 == null || dhab1.assetBundle == null ) continue;
+            if (dhab1 == null || dhab1.assetBundle == null ) { download1.Dispose(); continue; }
 
             var abr1 = dhab1.assetBundle.LoadAssetWithSubAssetsAsync(SpriteABList[i].path);
 
@@ -328,6 +342,7 @@ public class AssetBundleDownloader: MonoBehaviour
                 }
             }
             dhab1.assetBundle.Unload(false);
+            download1.Dispose();
         }
 
         // The sprite manager gets the list only once, after every group and remainder has
@@ -353,7 +368,7 @@ public class AssetBundleDownloader: MonoBehaviour
 
             while (!ao.isDone) yield return null;
             DownloadHandlerAssetBundle dhab = (DownloadHandlerAssetBundle)download.downloadHandler;
-            if (dhab == null || dhab.assetBundle == null) continue;
+            if (dhab == null || dhab.assetBundle == null) { download.Dispose(); continue; }
 
             var abr = dhab.assetBundle.LoadAllAssetsAsync();
 
@@ -382,6 +397,7 @@ public class AssetBundleDownloader: MonoBehaviour
             AvatarPartsManager.Instance.SetAvatarParts(AvatarPartsList);
 
             dhab.assetBundle.Unload(false);
+            download.Dispose();
             // Memory is reclaimed after each avatar bundle instead of once at the end, which keeps
             // the peak lower.
             Resources.UnloadUnusedAssets();

@@ -631,7 +631,8 @@ public class MainController : BaseController
         // Close actions are enabled only after the connection is up, so failures during connecting
         // do not trigger disconnect handling.
         AuthServer.Instance.EnableCloseAction();
-        StartCoroutine(AuthHeartBeatConnect());
+        if (authHeartBeat != null) StopCoroutine(authHeartBeat);
+        authHeartBeat = StartCoroutine(AuthHeartBeatConnect());
 
         if (Unlight.Models.Player.Instance.GetState() == PlayerState.UNREGISTERED)
         {
@@ -735,7 +736,8 @@ public class MainController : BaseController
             if (TimeOutCheck()) yield break;
         }
         LobbyServer.Instance.EnableCloseAction();
-        StartCoroutine(LobbyHeartBeatConnect());
+        if (lobbyHeartBeat != null) StopCoroutine(lobbyHeartBeat);
+        lobbyHeartBeat = StartCoroutine(LobbyHeartBeatConnect());
 
         // The title scene is shown once the lobby socket is up, before negotiation completes.
         SwitchState(SceneState.Title);
@@ -879,7 +881,8 @@ public class MainController : BaseController
             if (TimeOutCheck()) yield break;
         }
         LobbyServer.Instance.EnableCloseAction();
-        StartCoroutine(LobbyHeartBeatConnect());
+        if (lobbyHeartBeat != null) StopCoroutine(lobbyHeartBeat);
+        lobbyHeartBeat = StartCoroutine(LobbyHeartBeatConnect());
 
         Debugger.LogRed("negotiation");
         LobbyServer.Instance.Relogin();
@@ -1087,6 +1090,7 @@ public class MainController : BaseController
                 }
             }
         }
+        request.Dispose();
 
         // ダウンロードしたサーバー情報XMLので取得失敗したら
         if (gotXml == false)
@@ -1102,11 +1106,13 @@ public class MainController : BaseController
             {
                 if (request.responseCode == ULConstantHttp.OK_200)
                 {
+                    request.Dispose();
                     // 強制的に古い通信を行わせる
                     StartCoroutine(constLoader.BuildVersionCheck(0, 0, 0));
                     yield break;        // 終了
                 }
             }
+            request.Dispose();
             // Both fetches failed, so the only way forward is quitting the app.
             Alerter.Instance.Show(ConstPhrase.NetworkNonConnect, Application.Quit);
             yield break;        // 終了
@@ -1139,6 +1145,11 @@ public class MainController : BaseController
             }
         }
     }
+
+    /// <summary>
+    /// The running keep-alive loops: a reconnect stops the old one before it starts its own.
+    /// </summary>
+    private Coroutine authHeartBeat, lobbyHeartBeat;
 
     private IEnumerator LobbyHeartBeatConnect()
     {

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -128,6 +130,67 @@ public class BootTests
             Assert.True(EngineHost.RunUntil(() => Alerter.Instance.Panel.activeInHierarchy));
             PressOk(ConstPhrase.NetworkDisconnect);
             Assert.True(EngineHost.QuitRequested);
+        }
+        finally
+        {
+            servers.Stop();
+        }
+    }
+
+    /// <summary>The stand-in serving a copy of its files whose pack list holds these lines, or none at all.</summary>
+    static GameServer.StandIn ServersWithPackList(string[] lines)
+    {
+        string from = TestHost.Servers.WwwRoot;
+        string root = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(root, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        string list = Path.Combine(root, "1_00", "Android", "AssetBundles", "AssetBundleHashs.txt");
+        File.Delete(list);
+        if (lines != null) File.WriteAllLines(list, lines);
+        var servers = new GameServer.StandIn(root);
+        servers.Start();
+        return servers;
+    }
+
+    [Fact]
+    public void APackListThatCannotBeHadAlertsThenQuits()
+    {
+        var servers = ServersWithPackList(null);
+        try
+        {
+            TestHost.FreshEngine();
+            Boot.Create("http://127.0.0.1:" + servers.HttpPort + "/");
+            Assert.True(EngineHost.RunUntil(() => Alerter.Instance.Panel.activeInHierarchy));
+            PressOk(ConstPhrase.NetworkNonConnect);
+            Assert.True(EngineHost.QuitRequested);
+            Assert.False(AuthServer.Instance.Connected);
+        }
+        finally
+        {
+            servers.Stop();
+        }
+    }
+
+    [Fact]
+    public void ASpriteBundleThatFailsLeavesTheOthersOfItsGroupLoaded()
+    {
+        // eight sprite bundles make one group; the last is not on the server
+        string list = Path.Combine(TestHost.Servers.WwwRoot, "1_00", "Android", "AssetBundles", "AssetBundleHashs.txt");
+        var lines = File.ReadAllLines(list).ToList();
+        string icons = lines.First(l => l.StartsWith("chara/"));
+        lines.AddRange(Enumerable.Repeat(icons, 6));
+        lines.Add("chara/missing,00000000000000000000000000000001");
+        var servers = ServersWithPackList(lines.ToArray());
+        try
+        {
+            TestHost.FreshEngine();
+            BootToTitle("http://127.0.0.1:" + servers.HttpPort + "/");
+            Assert.NotNull(SpriteManager.Instance.GetSprite("001"));
+            CloseServers();
         }
         finally
         {

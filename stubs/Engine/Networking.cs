@@ -82,6 +82,9 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() };
         }
 
+        /// <summary>Releases the handler and what it holds; the request is not to be read after this.</summary>
+        public void Dispose() { downloadHandler = null; }
+
         [Obsolete("Use SendWebRequest.")]
         public AsyncOperation Send() { return SendWebRequest(); }
         public AsyncOperation SendWebRequest()
@@ -119,5 +122,7 @@ namespace UnityEngine
         public WWW(string url) { fetch = new Networking.HttpFetch(url, null); }
         public override bool keepWaiting { get { return !fetch.done; } }
         public string text { get { return fetch.done ? System.Text.Encoding.UTF8.GetString(fetch.body) : ""; } }
+        /// <summary>Null unless the fetch failed (network failure or HTTP status >= 400).</summary>
+        public string error { get { return fetch.done ? fetch.error : null; } }
     }
 }
