@@ -10,11 +10,14 @@ public class AlphaFader : MonoBehaviour {
 
     public void FadeIn()
     {
+        // A fade still running is stopped, so only the newest one writes alpha.
+        StopAllCoroutines();
         StartCoroutine(StartFadePanel(true));
     }
 
     public void FadeOut()
     {
+        StopAllCoroutines();
         StartCoroutine(StartFadePanel(false));
     }
 

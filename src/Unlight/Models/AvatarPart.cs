@@ -183,9 +183,10 @@ namespace Unlight.Models
 		
 		public static void SetRegisterParts(int[] ids)
 		{
+			// Each call sets the whole list, so a second one does not add to the first.
+			__registPart.Clear();
 			foreach(int id in ids)
 			{
-				// Appends without clearing, so repeated calls accumulate duplicates.
 				__registPart.Add(ID(id));
 			}
 		}

@@ -96,13 +96,15 @@ namespace Unlight.Models
 		//種類によって条件を記入する
 		public void CreateTalkArgs(string args)
 		{
-			// Every non-empty piece overwrites talkArgs, so only the last usable piece is kept.
+			// Every non-empty piece overwrites talkArgs, so only the last usable piece is kept; an
+			// update that gives none leaves no args of the previous kind behind.
+			this.talkArgs = null;
 			string[] split = args.Split('|');
 			for(int i = 0; i < split.Length; i++){
 				if (split[i] != string.Empty)
 				{
 				    // Each kind fills one slot of TalkArgs and leaves the rest at -1; kinds with
-				    // no case keep the earlier talkArgs, null on a new Talk.
+				    // no case leave talkArgs null.
 				    switch (kind){
 					
 					case ((int)TalkKind.EndGame):

@@ -54,11 +54,12 @@ namespace Unlight.Utils
             if (Application.isEditor)
             {
                 // The mouse counts only while the button is pressed, held or released this frame.
-                // The position is stored so the next GetDeltaPosition measures from here.
+                // A press stores the position so the next GetDeltaPosition measures from there;
+                // while dragging it is left to GetDeltaPosition, so a delta read after it is not zero.
                 if (GetTouch() != TouchInfo.None)
                 {
-                    PreviousPosition = Input.mousePosition;
-                    return PreviousPosition;
+                    if (GetTouch() == TouchInfo.Began) PreviousPosition = Input.mousePosition;
+                    return Input.mousePosition;
                 }
             }
             else
@@ -89,8 +90,6 @@ namespace Unlight.Utils
                 if (GetTouch() != TouchInfo.None)
                 {
                     Vector3 position = Input.mousePosition;
-                    // If GetTouchPosition ran earlier in this frame, it already set
-                    // PreviousPosition to this position, so the delta comes out zero.
                     Vector3 deltaPosition = position - PreviousPosition;
                     PreviousPosition = position;
                     return deltaPosition;
