@@ -137,6 +137,9 @@ public class BootTests
         }
     }
 
+    /// <summary>The pack list, under a www root.</summary>
+    static readonly string PackList = Path.Combine("1_00", "Android", "AssetBundles", "AssetBundleHashs.txt");
+
     /// <summary>The stand-in serving a copy of its files whose pack list holds these lines, or none at all.</summary>
     static GameServer.StandIn ServersWithPackList(string[] lines)
     {
@@ -148,7 +151,7 @@ public class BootTests
             Directory.CreateDirectory(Path.GetDirectoryName(copy));
             File.Copy(file, copy);
         }
-        string list = Path.Combine(root, "1_00", "Android", "AssetBundles", "AssetBundleHashs.txt");
+        string list = Path.Combine(root, PackList);
         File.Delete(list);
         if (lines != null) File.WriteAllLines(list, lines);
         var servers = new GameServer.StandIn(root);
@@ -179,8 +182,7 @@ public class BootTests
     public void ASpriteBundleThatFailsLeavesTheOthersOfItsGroupLoaded()
     {
         // eight sprite bundles make one group; the last is not on the server
-        string list = Path.Combine(TestHost.Servers.WwwRoot, "1_00", "Android", "AssetBundles", "AssetBundleHashs.txt");
-        var lines = File.ReadAllLines(list).ToList();
+        var lines = File.ReadAllLines(Path.Combine(TestHost.Servers.WwwRoot, PackList)).ToList();
         string icons = lines.First(l => l.StartsWith("chara/"));
         lines.AddRange(Enumerable.Repeat(icons, 6));
         lines.Add("chara/missing,00000000000000000000000000000001");
