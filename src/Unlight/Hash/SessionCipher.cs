@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace Unlight.Hash {
@@ -12,13 +13,13 @@ namespace Unlight.Hash {
 			byte[] result = new byte[data.Length];
 			byte[] block = null;
 			for (int i = 0; i < data.Length; i++) {
-				if (i % 20 == 0) {
+				if (i % SHA1.HashSizeInBytes == 0) {
 					byte[] seed = new byte[keyBytes.Length + 4];
 					Buffer.BlockCopy (keyBytes, 0, seed, 0, keyBytes.Length);
-					BitConverter.GetBytes (i / 20).CopyTo (seed, keyBytes.Length);
-					block = System.Security.Cryptography.SHA1.HashData (seed);
+					BitConverter.GetBytes (i / SHA1.HashSizeInBytes).CopyTo (seed, keyBytes.Length);
+					block = SHA1.HashData (seed);
 				}
-				result[i] = (byte)(data[i] ^ block[i % 20]);
+				result[i] = (byte)(data[i] ^ block[i % SHA1.HashSizeInBytes]);
 			}
 			return result;
 		}

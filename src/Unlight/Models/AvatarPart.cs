@@ -141,17 +141,17 @@ namespace Unlight.Models
 			// Image is split on '|' and '+'. Each piece ending in "_pNNN" adds layer NNN, and the
 			// icon name comes from the last such piece. Example: "body_p500" gives layer 500 and
 			// image "body".
-			var arIm = param.image.Split(new char[]{'|','+'} );
-			var lay = new List<int>();
+			var pieces = param.image.Split(new char[]{'|','+'} );
+			var layers = new List<int>();
 			string image = string.Empty;
-			for( var j=0; j<arIm.Length; j++ )
+			for( var j=0; j<pieces.Length; j++ )
 			{
-				var z = arIm[j].LastIndexOf("_p");
-				if( z != -1 )
+				var mark = pieces[j].LastIndexOf("_p");
+				if( mark != -1 )
 				{
 					// int.Parse throws if the text after "_p" is not a number.
-					lay.Add(int.Parse(arIm[j].Substring(z + 2)));
-					image = arIm[j].Substring(0,z);
+					layers.Add(int.Parse(pieces[j].Substring(mark + 2)));
+					image = pieces[j].Substring(0,mark);
 				}
 			}
 			
@@ -164,7 +164,7 @@ namespace Unlight.Models
 			}
 
 			__parts[i].iconImage = "icon_" + image;
-			__parts[i].equipLayers = lay;
+			__parts[i].equipLayers = layers;
 		}
 
 		public static void InitData( AvatarPartParam[] data )

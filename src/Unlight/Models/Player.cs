@@ -453,9 +453,9 @@ namespace Unlight.Models
 			// The stored length is the string's character count, cast to short, while the reader
 			// treats it as a byte count; the two agree only while every character encodes to one
 			// byte.
-			byte[] bytePlayerNameLength = this.GetNetInt(this.name.Length);
+			byte[] bytePlayerNameLength = this.GetNetShort(this.name.Length);
 			byte[] bytePlayerName = UTF8.StringToByteArray(this.name);
-			byte[] bytePlayerPasswordLength = this.GetNetInt(this.password.Length);
+			byte[] bytePlayerPasswordLength = this.GetNetShort(this.password.Length);
 			byte[] bytePlayerPassword = UTF8.StringToByteArray(this.password);
 			
 			// Allocates twice each byte array's length, so the tail past the written bytes is zero
@@ -479,7 +479,7 @@ namespace Unlight.Models
 		}
 		
 		
-		private byte[] GetNetInt(int i)
+		private byte[] GetNetShort(int i)
 		{
 			// Truncates to 16 bits and emits big-endian, matching the format LoadData reads.
 			byte[] b = BitConverter.GetBytes((short)i);

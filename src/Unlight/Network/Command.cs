@@ -73,8 +73,7 @@ namespace Unlight.Network {
 		/// </summary>
 		protected void Register (Func<object> target, params string[] names) {
 			foreach (var name in names) {
-				string n = name;
-				receiveCommands.Add (ba => Dispatch (target (), n, ba));
+				receiveCommands.Add (ba => Dispatch (target (), name, ba));
 			}
 		}
 

@@ -41,8 +41,8 @@ namespace Unlight.Network {
 			sessionKey = key;
 		}
 
-		public void SetCloseEventAction (Action a) {
-			closeEventAction = a;
+		public void SetCloseEventAction (Action action) {
+			closeEventAction = action;
 		}
 
 		public void Send (byte[] data) {

@@ -21,10 +21,10 @@ namespace Unlight.Network {
 		public Host () {
 		}
 		
-		public void Init (string a, int p, Command c) {
-			address = a;
-			port = p;
-			command = c;
+		public void Init (string address, int port, Command command) {
+			this.address = address;
+			this.port = port;
+			this.command = command;
 			createSocket ();
 			UnityEngine.Debug.Log ("Host:INIT!!!!!!!!!!!!"+command.ToString());
 		}
@@ -91,8 +91,8 @@ namespace Unlight.Network {
 			socket.SetSessionKey(key);
 		}
 
-		public void SetCloseHandler (Action a) {
-			closeHandler = a;
+		public void SetCloseHandler (Action handler) {
+			closeHandler = handler;
 		}
 
 		/// <summary>

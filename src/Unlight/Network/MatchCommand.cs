@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Unlight.Network {
 	/// <summary>
 	/// Integers go on the wire big-endian, so each one is reversed on little-endian hosts. Handlers
-	/// are registered in the order below, and Command presumably dispatches by position, so that
+	/// are registered in the order below, and Command dispatches by position, so that
 	/// order has to match the server's numbering.
 	/// </summary>
 	public class MatchCommand : Command {
@@ -46,13 +46,13 @@ namespace Unlight.Network {
 			if (BitConverter.IsLittleEndian) {
 				Array.Reverse (buff [0]);
 			}
-			byte[] isok = UTF8.StringToByteArray (ok);
-			byte[] iok_size = BitConverter.GetBytes ((Int16)isok.Length);
+			byte[] ok_bytes = UTF8.StringToByteArray (ok);
+			byte[] ok_size = BitConverter.GetBytes ((Int16)ok_bytes.Length);
 			
 			if (BitConverter.IsLittleEndian) {
-				Array.Reverse (iok_size);
+				Array.Reverse (ok_size);
 			}
-			buff[1] = Combine (iok_size, isok);
+			buff[1] = Combine (ok_size, ok_bytes);
 			byte[] sign = UTF8.StringToByteArray (cryptedSign);
 			byte[] sign_size = BitConverter.GetBytes ((Int16)sign.Length);
 			
@@ -87,7 +87,7 @@ namespace Unlight.Network {
 			if (BitConverter.IsLittleEndian) {
 				Array.Reverse (buff[0]);
 			}
-			buff[1] = new byte[] { (byte)(SByte)matchType };
+			buff[1] = new byte[] { (byte)matchType };
 			if (BitConverter.IsLittleEndian) {
 				Array.Reverse (buff[1]);
 			}
@@ -127,21 +127,21 @@ namespace Unlight.Network {
 			Buffer.BlockCopy (ba, 0, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var isok_size = BitConverter.ToUInt32 (size, 0);
-			// The extra 4 covers the cert_size field read right after isok.
-			if (!Fits (ba, 4, (long)isok_size + 4))
+			var sign_size = BitConverter.ToUInt32 (size, 0);
+			// The extra 4 covers the ok_size field read right after cryptedSign.
+			if (!Fits (ba, 4, (long)sign_size + 4))
 				return;
-			var isok = UTF8.ByteArrayToString (ba, 4, (int)isok_size);
+			var cryptedSign = UTF8.ByteArrayToString (ba, 4, (int)sign_size);
 
 			size = new byte[4];
-			Buffer.BlockCopy (ba, 4 + (int)isok_size, size, 0, 4);
+			Buffer.BlockCopy (ba, 4 + (int)sign_size, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var cert_size = BitConverter.ToUInt32 (size, 0);
-			if (!Fits (ba, 4 + (int)isok_size + 4, cert_size))
+			var ok_size = BitConverter.ToUInt32 (size, 0);
+			if (!Fits (ba, 4 + (int)sign_size + 4, ok_size))
 				return;
-			var cert = UTF8.ByteArrayToString (ba, 4 + (int)isok_size + 4, (int)cert_size);
-			MatchServer.Instance.ScNegoCert (isok, cert);
+			var ok = UTF8.ByteArrayToString (ba, 4 + (int)sign_size + 4, (int)ok_size);
+			MatchServer.Instance.ScNegoCert (cryptedSign, ok);
 		}
 
 		void ScLoginCert (byte[] ba) {
@@ -149,20 +149,20 @@ namespace Unlight.Network {
 			Buffer.BlockCopy (ba, 0, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var ok_size = BitConverter.ToUInt32 (size, 0) ;
-			if (!Fits (ba, 4, (long)ok_size + 4))
+			var msg_size = BitConverter.ToUInt32 (size, 0) ;
+			if (!Fits (ba, 4, (long)msg_size + 4))
 				return;
-			var isok = UTF8.ByteArrayToString (ba, 4, (int)ok_size);
+			var msg = UTF8.ByteArrayToString (ba, 4, (int)msg_size);
 
 			size = new byte[4];
-			Buffer.BlockCopy (ba, 4 + (int)ok_size, size, 0, 4);
+			Buffer.BlockCopy (ba, 4 + (int)msg_size, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var sign = BitConverter.ToUInt32 (size, 0);
-			if (!Fits (ba, 4 + (int)ok_size + 4, sign))
+			var key_size = BitConverter.ToUInt32 (size, 0);
+			if (!Fits (ba, 4 + (int)msg_size + 4, key_size))
 				return;
-			string cert = UTF8.ByteArrayToString (ba, 4 + (int)ok_size + 4, (int)sign);
-			MatchServer.Instance.ScLoginCert (isok, cert);
+			string key = UTF8.ByteArrayToString (ba, 4 + (int)msg_size + 4, (int)key_size);
+			MatchServer.Instance.ScLoginCert (msg, key);
 		}
 
 		void ScLoginFail (byte[] ba) {
@@ -178,19 +178,19 @@ namespace Unlight.Network {
 			Buffer.BlockCopy (ba, 0, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			int wave = BitConverter.ToInt32 (size, 0);
+			int rankMatchStageId = BitConverter.ToInt32 (size, 0);
 
 			size = new byte[4];
 			Buffer.BlockCopy (ba, 4, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			int ability = BitConverter.ToInt32 (size, 0);
+			int casualMatchStageId = BitConverter.ToInt32 (size, 0);
 			size = new byte[4];
 			Buffer.BlockCopy (ba, 8, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			int deck = BitConverter.ToInt32 (size, 0);
-			MatchServer.Instance.ScStageInfo (wave, ability, deck);
+			int eventMatchStageId = BitConverter.ToInt32 (size, 0);
+			MatchServer.Instance.ScStageInfo (rankMatchStageId, casualMatchStageId, eventMatchStageId);
 		}
 
 		/// <summary>
@@ -220,13 +220,13 @@ namespace Unlight.Network {
 			Buffer.BlockCopy (ba, 0, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			Int32 battleNo = BitConverter.ToInt32 (size, 0);
+			Int32 matchRoomId = BitConverter.ToInt32 (size, 0);
 
-			MatchServer.Instance.ScMatchOk (battleNo);
+			MatchServer.Instance.ScMatchOk (matchRoomId);
 		}
 
 		/// <summary>
-		/// Layout: user length and string, money, point, deck count, then count Int32 deck ids. The
+		/// Layout: host length and string, port, matchRoomId, avatar count, then count Int32 avatar ids. The
 		/// first check covers everything up to and including the count.
 		/// </summary>
 		void ScRentoryInfo (byte[] ba) {
@@ -235,82 +235,82 @@ namespace Unlight.Network {
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
 			Int32 i;
-			var user_size = BitConverter.ToUInt32 (size, 0);
-			if (!Fits (ba, 4, (long)user_size + 4 + 4 + 4))
+			var host_size = BitConverter.ToUInt32 (size, 0);
+			if (!Fits (ba, 4, (long)host_size + 4 + 4 + 4))
 				return;
-			var user = UTF8.ByteArrayToString (ba, 4, (int)user_size);
+			var host = UTF8.ByteArrayToString (ba, 4, (int)host_size);
 
 			size = new byte[4];
-			Buffer.BlockCopy (ba, 4 + (int)user_size, size, 0, 4);
+			Buffer.BlockCopy (ba, 4 + (int)host_size, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var money = BitConverter.ToInt32 (size, 0);
+			var port = BitConverter.ToInt32 (size, 0);
 
 			size = new byte[4];
-			Buffer.BlockCopy (ba, 4 + (int)user_size + 4, size, 0, 4);
+			Buffer.BlockCopy (ba, 4 + (int)host_size + 4, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var point = BitConverter.ToInt32 (size, 0);
+			var matchRoomId = BitConverter.ToInt32 (size, 0);
 
 			size = new byte[4];
-			Buffer.BlockCopy (ba, 4 + (int)user_size + 4 + 4, size, 0, 4);
+			Buffer.BlockCopy (ba, 4 + (int)host_size + 4 + 4, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var num = (int)BitConverter.ToUInt32 (size, 0);
+			var count = (int)BitConverter.ToUInt32 (size, 0);
 			// A count of 2^31 or more turns negative in the int cast and is rejected here. With
-			// the multiplication done in long, num*4 cannot overflow.
-			if (num < 0 || !Fits (ba, 4 + (int)user_size + 4 + 4 + 4, (long)num * 4))
+			// the multiplication done in long, count*4 cannot overflow.
+			if (count < 0 || !Fits (ba, 4 + (int)host_size + 4 + 4 + 4, (long)count * 4))
 				return;
-			int[] decks = new int[num];
+			int[] avatarIds = new int[count];
 
 			size = new byte[4];
 			// size is reused; every pass fills all 4 bytes before it is reversed, so nothing from
 			// the previous pass is left over.
-			for (i = 0; i < num; i++) {
-				Buffer.BlockCopy (ba, 4 + (int)user_size + 4 + 4 + 4 + i * 4, size, 0, 4);
+			for (i = 0; i < count; i++) {
+				Buffer.BlockCopy (ba, 4 + (int)host_size + 4 + 4 + 4 + i * 4, size, 0, 4);
 				if (BitConverter.IsLittleEndian)
 					Array.Reverse (size);
-				decks[i] = BitConverter.ToInt32 (size, 0);	
+				avatarIds[i] = BitConverter.ToInt32 (size, 0);	
 			}
 			
-			MatchServer.Instance.ScRentoryInfo (user, money, point, decks);
+			MatchServer.Instance.ScRentoryInfo (host, port, matchRoomId, avatarIds);
 		}
 
 		/// <summary>
-		/// Layout: uid Int32, name length and name, ra Int32, crest length and crest.
+		/// Layout: id Int32, name length and name, level Int32, partsSet length and partsSet.
 		/// </summary>
 		void ScOtherAvatarInfo (byte[] ba) {
 			byte[] size = new byte[4];
 			Buffer.BlockCopy (ba, 0, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var other_uid = BitConverter.ToInt32 (size, 0);
+			var id = BitConverter.ToInt32 (size, 0);
 
 			size = new byte[4];
 			Buffer.BlockCopy (ba, 4, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
 			var name_size = BitConverter.ToUInt32 (size, 0);
-			// Covers the name plus the ra and crest_size fields after it.
+			// Covers the name plus the level and parts_size fields after it.
 			if (!Fits (ba, 8, (long)name_size + 4 + 4))
 				return;
-			var user = UTF8.ByteArrayToString (ba, 8, (int)name_size);
+			var name = UTF8.ByteArrayToString (ba, 8, (int)name_size);
 
 			size = new byte[4];
 			Buffer.BlockCopy (ba, 8  + (int)name_size, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var ra = BitConverter.ToInt32 (size, 0);
+			var level = BitConverter.ToInt32 (size, 0);
 
 			size = new byte[4];
 			Buffer.BlockCopy (ba, 8  + (int)name_size + 4, size, 0, 4);
 			if (BitConverter.IsLittleEndian)
 				Array.Reverse (size);
-			var crest_size = BitConverter.ToUInt32 (size, 0);
-			if (!Fits (ba, 8  + (int)name_size + 4 + 4, crest_size))
+			var parts_size = BitConverter.ToUInt32 (size, 0);
+			if (!Fits (ba, 8  + (int)name_size + 4 + 4, parts_size))
 				return;
-			var crest = UTF8.ByteArrayToString (ba, 8  + (int)name_size + 4 + 4, (int)crest_size);
-			MatchServer.Instance.ScOtherAvatarInfo (other_uid, user, ra, crest);
+			var partsSet = UTF8.ByteArrayToString (ba, 8  + (int)name_size + 4 + 4, (int)parts_size);
+			MatchServer.Instance.ScOtherAvatarInfo (id, name, level, partsSet);
 		}
 
 		void ScErrorNo (byte[] ba) {
