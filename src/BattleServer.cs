@@ -194,7 +194,7 @@ public class BattleServer : Server, IBattleServer
 			BattleController.Instance.Commands += delegate
 			{
 				BattleController.Instance.Abort();
-				Alerter.Instance.Show(I2.Loc.ScriptLocalization.Get("操作がなかったため切断しました"), new Action(MainController.Instance.GotoTitleFromError));
+				Alerter.Instance.Show(I2.Loc.ScriptLocalization.Get("操作がなかったため切断しました"), MainController.Instance.GotoTitleFromError);
 			};
 		}
 	}
@@ -213,11 +213,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScLoginCert(string msg, string key)
 	{
-		Debugger.Log(new object[]
-		{
-			msg,
-			key
-		});
+		Debugger.Log(msg, key);
 		isLogin = true;
 	}
 
@@ -292,10 +288,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScGameStartPlay(int waitSec)
 	{
-		Debugger.Log(new object[]
-		{
-			waitSec
-		});
+		Debugger.Log(waitSec);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.StartPlayPhase(waitSec);
@@ -304,7 +297,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScGameEndPlay()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.EndPlayPhase();
@@ -313,27 +306,27 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScGamePurchaseResult()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScGameBattleResult()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScGameClearEntrantsCards()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScGameDrawEntrantsCards()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScGameFinishTurn()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScGameDetermineEntrantStep(string can_select_done)
@@ -345,12 +338,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScTableDrawCardsEvent(int[] card_ids, int[] index_set, int[] boss_flag = null)
 	{
-		Debugger.LogBlue(new object[]
-		{
-			card_ids,
-			index_set,
-			boss_flag
-		});
+		Debugger.LogBlue(card_ids, index_set, boss_flag);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.DrawCardSet(card_ids, index_set, boss_flag);
@@ -369,11 +357,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScTableUpdateDiceEvent(int[] base_dices, int[] additional_dices, int[] additinalDicesType)
 	{
-		Debugger.LogBlue(new object[]
-		{
-			base_dices,
-			additional_dices
-		});
+		Debugger.LogBlue(base_dices, additional_dices);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.UpdateDice(base_dices, additional_dices);
@@ -384,11 +368,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScTableChangeDiceEvent(int dice_index, int dice_num)
 	{
-		Debugger.LogBlue(new object[]
-		{
-			dice_index,
-			dice_num
-		});
+		Debugger.LogBlue(dice_index, dice_num);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.ChangeDice(dice_index, dice_num);
@@ -404,7 +384,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScEntrantStartThrowAndAddTmpAttackCardsFromHandEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartBuryFromHand(cardIds, mayNum, mustNum, powerId);
@@ -415,7 +395,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartBuryFromHandAndGiveCardOtherEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartBuryFromHand(cardIds, mayNum, mustNum, powerId);
@@ -425,7 +405,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartGetFromWasteCardsEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartBuryFromHand(cardIds, mayNum, mustNum, powerId);
@@ -435,7 +415,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartCopyFromHandEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartBuryFromHand(cardIds, mayNum, mustNum, powerId);
@@ -445,7 +425,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartThrowFromDeckEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartThrowFromDeck(cardIds, mayNum, mustNum, powerId);
@@ -455,7 +435,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartAddNextBackCardEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartBuryFromHand(cardIds, mayNum, mustNum, powerId);
@@ -465,7 +445,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartDrawAndThrowCardEvent(int[] cardIds, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartBuryFromHand(cardIds, mayNum, mustNum, powerId);
@@ -479,24 +459,17 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScTableAddPileCardEvent(int pileIndex, int entrantIndex)
 	{
-		Debugger.LogYellow(new object[]
-		{
-			pileIndex,
-			entrantIndex
-		});
+		Debugger.LogYellow(pileIndex, entrantIndex);
 		BattleController.Instance.Commands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.Table.AddPileCard(pileIndex, entrantIndex);
 		};
 	}
 
 	public void ScTableStartPileCardEvent(int pileIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.StartPileCard(pileIndex);
@@ -505,13 +478,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScTableOpenPileCardEvent(int pileIndex, int cardId, int entrantIndex, int point)
 	{
-		Debugger.LogYellow(new object[]
-		{
-			pileIndex,
-			cardId,
-			entrantIndex,
-			point
-		});
+		Debugger.LogYellow(pileIndex, cardId, entrantIndex, point);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.OpenPileCard(pileIndex, cardId, entrantIndex, point);
@@ -520,7 +487,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScTableEndPileCardEvent(int pileIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.EndPileCard(pileIndex);
@@ -529,7 +496,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScTableDamageCardEvent(int targetPileIndex, int damage, int damageType, int fromType, int attackPileIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.DamageCard(targetPileIndex, damage, damageType, fromType, attackPileIndex);
@@ -538,7 +505,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScTableUpdateCardHpEvent(int pileIndex, int changedHp)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.UpdateCardHp(pileIndex, changedHp);
@@ -547,7 +514,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScSupplyUpdateCardPriceEvent(int pileIndex, int changedPrice)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().UpdateSupplyCardPrice(pileIndex, changedPrice);
@@ -556,7 +523,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantBuryFromDeckEvent(int[] cardIds, int[] cardIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().BuryFromDeck(cardIds, cardIndex);
@@ -565,7 +532,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartAddChosenDiceEvent(int[] diceColors, int mayNum, int mustNum, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartAddChosenDice(diceColors, mayNum, mustNum, powerId);
@@ -575,27 +542,27 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantCopyFromHandCardsEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantGetFromWasteCardsEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantChangeHandCardEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantChargeBackEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantAddNextBackCardEvent(int entrantIndex, int cardId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).AddNextBackCard(cardId);
@@ -604,7 +571,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantHandToNextBackCardEvent(int entrantIndex, int cardId, int index)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).AddNextBackCardFromHand(cardId, index);
@@ -613,14 +580,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantGotCardEvent(int entrantIndex, int cardId, int pileType, int pileIndex, int to)
 	{
-		Debugger.LogRed(new object[]
-		{
-			entrantIndex,
-			cardId,
-			pileType,
-			pileIndex,
-			to
-		});
+		Debugger.LogRed(entrantIndex, cardId, pileType, pileIndex, to);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).GotCard(cardId, pileType, pileIndex, to);
@@ -629,11 +589,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantGotCardToDeckEvent(int cardId, int index)
 	{
-		Debugger.LogRed(new object[]
-		{
-			cardId,
-			index
-		});
+		Debugger.LogRed(cardId, index);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().GotCardToDeck(cardId, index);
@@ -642,7 +598,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantThrowCardsFromDeckEvent(int entrantIndex, int[] cardIds)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).ThrowCardsFromDeck(cardIds);
@@ -659,12 +615,12 @@ public class BattleServer : Server, IBattleServer
 		{
 			Game.Instance.Entrant(entrantIndex).AddDirectHandCard(cardIds);
 		};
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantDrawNextBackCardsEvent(int entrantIndex, int[] cardIds)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).DrawNextBackCard(cardIds);
@@ -673,7 +629,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantDeadEvent(int entrantIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).Dead();
@@ -682,22 +638,22 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantOnModEvent(int entrantIndex, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantOffModEvent(int entrantIndex, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantActiveModEvent(int entrantIndex, int powerId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantIncCardEvent(int entrantIndex, int cardId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).IncCard(cardId);
@@ -706,7 +662,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantDecCardEvent(int entrantIndex, int cardId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).DecCard(cardId);
@@ -715,13 +671,10 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantBuriedCardEvent(int entrantIndex, int cardId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.Table.BuriedCard(entrantIndex, cardId);
 		};
 	}
@@ -757,7 +710,7 @@ public class BattleServer : Server, IBattleServer
 			};
 			break;
 		}
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantFinalizeTmpSelect()
@@ -766,7 +719,7 @@ public class BattleServer : Server, IBattleServer
 		{
 			Game.Instance.PlayerEntrant().FinalizeTmpSelect();
 		};
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantSelectSupplyAction(int entrant_index, int card_id, int index)
@@ -828,12 +781,12 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantCardPowerOffEvent(int entrantIndex, int cardId, int args)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScTableCardPowerOnEvent(int cardId, int args, int uid)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.PowerOn(cardId, args, uid);
@@ -842,16 +795,10 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantDrawCardEvent(int[] card_ids)
 	{
-		Debugger.LogYellow(new object[]
-		{
-			card_ids
-		});
+		Debugger.LogYellow(card_ids);
 		BattleController.Instance.Commands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.PlayerEntrant().DrawCardSet(card_ids);
 		};
 	}
@@ -943,10 +890,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScUpdateGem(int point)
 	{
-		Debugger.LogBlue(new object[]
-		{
-			point
-		});
+		Debugger.LogBlue(point);
 		BattleController.Instance.Commands += delegate
 		{
 			Player.Instance.Avatar.SetGems(point);
@@ -978,7 +922,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantUpdateHitPointEvent(int entrant_index, int hp)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrant_index).HP = hp;
@@ -986,7 +930,7 @@ public class BattleServer : Server, IBattleServer
 	}
 	public void ScEntrantDamageEvent(int entrantIndex, int damageNum, int damageType, int damageFrom, int fromIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Entrant(entrantIndex).Damage(damageNum, damageType, damageFrom, fromIndex);
@@ -995,20 +939,10 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantDropCardSuccessEvent(int entrantIndex, int cardId, int index, int distType, int distIndex, int tmpPoint)
 	{
-		Debugger.LogGreen(new object[]
-		{
-			entrantIndex,
-			cardId,
-			index,
-			distType,
-			distIndex
-		});
+		Debugger.LogGreen(entrantIndex, cardId, index, distType, distIndex);
 		BattleController.Instance.Commands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.PlayerEntrant().DropCardSucsess(cardId, index, distType, distIndex, tmpPoint);
 		};
 	}
@@ -1023,23 +957,20 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantStartOtherSelectWaitingEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantFinishOtherSelectWaitingEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 	}
 
 	public void ScEntrantBuryFromHandCardsEvent(int entrant_index, int[] card_ids, int[] index_set)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.Entrant(entrant_index).BuryFromHandCards(card_ids, index_set);
 		};
 	}
@@ -1087,10 +1018,7 @@ public class BattleServer : Server, IBattleServer
 	{
 		BattleController.Instance.PauseCommands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.PlayerEntrant().SelectTmpCardSuccess(card_id, index);
 		};
 	}
@@ -1099,10 +1027,7 @@ public class BattleServer : Server, IBattleServer
 	{
 		BattleController.Instance.PauseCommands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.PlayerEntrant().SelectTmpCardFailure(card_id, index);
 		};
 	}
@@ -1163,10 +1088,7 @@ public class BattleServer : Server, IBattleServer
 	{
 		BattleController.Instance.PauseCommands += delegate
 		{
-			Debugger.Log(new object[]
-			{
-				"command"
-			});
+			Debugger.Log("command");
 			Game.Instance.Entrant(entrant_index).FinishTmpAction();
 		};
 		// Lifts the pause set by the Start* events above.
@@ -1178,7 +1100,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScEntrantStartSelectDiceEvent(int[] dice_ids, int mayNum, int mustNum)
 	{
-		Debugger.LogBlue(new object[0]);
+		Debugger.LogBlue();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().StartSelectDice(dice_ids, mayNum, mustNum);
@@ -1187,7 +1109,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantSelectTmpDiceSuccessEvent(int dice_id, int index)
 	{
-		Debugger.LogGreen(new object[0]);
+		Debugger.LogGreen();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().SelectTmpDiceSuccess(dice_id, index);
@@ -1196,7 +1118,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantSelectTmpDiceFailureEvent(int dice_id, int index)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().SelectTmpDiceFailure(dice_id, index);
@@ -1205,7 +1127,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantClearTmpDiceSuccessEvent(int dice_id, int index)
 	{
-		Debugger.LogGreen(new object[0]);
+		Debugger.LogGreen();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().ClearTmpDiceSuccess(dice_id, index);
@@ -1214,7 +1136,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantClearTmpDiceFailureEvent(int dice_id, int index)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.PlayerEntrant().ClearTmpDiceFailure(dice_id, index);
@@ -1227,7 +1149,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScEntrantUntouchableOnEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.IncUntouchableCount();
@@ -1236,7 +1158,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScEntrantUntouchableOffEvent()
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.DecUntouchableCount();
@@ -1248,7 +1170,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScMatchStartFailed(int matchId)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			Alerter.Instance.Show(I2.Loc.ScriptLocalization.Get("戦闘開始に失敗しました(他プレイヤーの中断)"), null);
@@ -1265,10 +1187,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void ScToAi(int entrantIndex)
 	{
-		Debugger.LogRed(new object[]
-		{
-			entrantIndex
-		});
+		Debugger.LogRed(entrantIndex);
 		BattleController.Instance.Commands += delegate
 		{
 			BattleController.Instance.PlayerToAI(entrantIndex);
@@ -1277,7 +1196,7 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScToPlayer(int entrantIndex)
 	{
-		Debugger.LogRed(new object[0]);
+		Debugger.LogRed();
 		BattleController.Instance.Commands += delegate
 		{
 			BattleController.Instance.AIToPlayer(entrantIndex);
@@ -1286,15 +1205,12 @@ public class BattleServer : Server, IBattleServer
 
 	public void ScRentoryOk(int entrantSize, int[] avatarIds, string avatarNames, int[] avatarHps, int[] avatarMaxHps, int[] avatarAiIndex, int stageId, int maxTurn, int turn, int tableCardMax, int[] tableCards, int tableCardNum, int[] tableHp, int[] allCard0, int[] allCard1, int[] allCard2, int[] allCard3, int graveNum, int yourNo, int[] supplyCards, int[] handCards, int handDecksNum, int usedNum)
 	{
-		Debugger.LogAlert(new object[0]);
+		Debugger.LogAlert();
 	}
 
 	public void ScWasteDecCardEvent(int cardId)
 	{
-		Debugger.LogAlert(new object[]
-		{
-			cardId
-		});
+		Debugger.LogAlert(cardId);
 		BattleController.Instance.Commands += delegate
 		{
 			Game.Instance.Table.WasteDecCard(cardId);
@@ -1314,7 +1230,7 @@ public class BattleServer : Server, IBattleServer
 	/// </summary>
 	public void Connect(string address, int port)
 	{
-		Debugger.Log(new object[0]);
+		Debugger.Log();
 		host.Init(address, port, command);
 	}
 

@@ -595,7 +595,7 @@ namespace Unlight.Models
 					}
 				}
 			}
-			Debugger.LogRed(new object[] { "presentcount", this.PresentNoticeCount});
+			Debugger.LogRed("presentcount", this.PresentNoticeCount);
 		}
 		
 		/// <summary>

@@ -151,7 +151,7 @@ namespace Unlight.Models
 		/// <param name="data"></param>
 		public static void InitData(TalkParam[] data)
 		{
-			Debugger.LogBlue(new object[] { "InitData:", data });
+			Debugger.LogBlue("InitData:", data);
 			// Entry 0 for talks and kind sets exists before any data, so lookups have a fallback.
 			__talks[0] = new Talk();
 			__talksKindSet[0] = new TalkKindSet(0);
