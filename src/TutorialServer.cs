@@ -1129,102 +1129,98 @@ public class TutorialServer : Server, IBattleServer
     void Turn5MonsterBattle()
     {
         int markIdx = 1;
-        // tmpA is declared here but never read in this method.
-        int[] tmpA = new int[2];  // 先行ダメージ
 
         int monsterHp = 10;
 
         int dmg = 6;
-        // Here sp holds the acting entrant index and graveInc the card id passed to the pile
-        // event. The names stand as they are, but each step reassigns both before use.
-        int sp = 0;
-        int graveInc = 0;
+        int entrantIdx = 0;
+        int cardId = 0;
 
         ScTableStartPileCardEvent( markIdx );
         // Dice are updated before any card is opened, so the hits below use the new values.
         ScTableUpdateDiceEvent( turn5Dice, IntA( 4 ), IntA( 0 ) );
 
-        sp = 1;
-        graveInc = 6;
+        entrantIdx = 1;
+        cardId = 6;
         int herodmg = 2;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
         // Every hero swing is answered by 6 damage to the same entrant. Entrant 1 takes three of
         // these, for 18 HP in total.
-        ScEntrantDamageEvent( sp, dmg, 0, 0, 0 );
-        ScEntrantUpdateHitPointEvent( sp, TutorialHP[sp] -= dmg );
+        ScEntrantDamageEvent( entrantIdx, dmg, 0, 0, 0 );
+        ScEntrantUpdateHitPointEvent( entrantIdx, TutorialHP[entrantIdx] -= dmg );
 
-        sp = 0;
-        graveInc = BashCardID;
+        entrantIdx = 0;
+        cardId = BashCardID;
         herodmg = 2;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
-        ScEntrantDamageEvent( sp, dmg, 0, 0, 0 );
-        ScEntrantUpdateHitPointEvent( sp, TutorialHP[sp] -= dmg );
+        ScEntrantDamageEvent( entrantIdx, dmg, 0, 0, 0 );
+        ScEntrantUpdateHitPointEvent( entrantIdx, TutorialHP[entrantIdx] -= dmg );
 
-        sp = 1;
-        graveInc = 5;
+        entrantIdx = 1;
+        cardId = 5;
         herodmg = 1;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
-        ScEntrantDamageEvent( sp, dmg, 0, 0, 0 );
-        ScEntrantUpdateHitPointEvent( sp, TutorialHP[sp] -= dmg );
+        ScEntrantDamageEvent( entrantIdx, dmg, 0, 0, 0 );
+        ScEntrantUpdateHitPointEvent( entrantIdx, TutorialHP[entrantIdx] -= dmg );
 
-        sp = 0;
-        graveInc = 6;
+        entrantIdx = 0;
+        cardId = 6;
         herodmg = 2;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
-        ScEntrantDamageEvent( sp, dmg, 0, 0, 0 );
-        ScEntrantUpdateHitPointEvent( sp, TutorialHP[sp] -= dmg );
+        ScEntrantDamageEvent( entrantIdx, dmg, 0, 0, 0 );
+        ScEntrantUpdateHitPointEvent( entrantIdx, TutorialHP[entrantIdx] -= dmg );
 
-        sp = 1;
-        graveInc = 5;
+        entrantIdx = 1;
+        cardId = 5;
         herodmg = 1;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
-        ScEntrantDamageEvent( sp, dmg, 0, 0, 0 );
-        ScEntrantUpdateHitPointEvent( sp, TutorialHP[sp] -= dmg );
+        ScEntrantDamageEvent( entrantIdx, dmg, 0, 0, 0 );
+        ScEntrantUpdateHitPointEvent( entrantIdx, TutorialHP[entrantIdx] -= dmg );
 
-        sp = 0;
-        graveInc = 5;
+        entrantIdx = 0;
+        cardId = 5;
         herodmg = 1;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
-        ScEntrantDamageEvent( sp, dmg, 0, 0, 0 );
-        ScEntrantUpdateHitPointEvent( sp, TutorialHP[sp] -= dmg );
+        ScEntrantDamageEvent( entrantIdx, dmg, 0, 0, 0 );
+        ScEntrantUpdateHitPointEvent( entrantIdx, TutorialHP[entrantIdx] -= dmg );
 
-        sp = 0;
-        graveInc = 5;
+        entrantIdx = 0;
+        cardId = 5;
         herodmg = 1;
-        ScTableOpenPileCardEvent( markIdx, graveInc, sp, herodmg );
+        ScTableOpenPileCardEvent( markIdx, cardId, entrantIdx, herodmg );
         ScTableDamageCardEvent( markIdx, herodmg, 0, 0, 0 );
         ScTableUpdateCardHpEvent( markIdx, monsterHp -= herodmg );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += herodmg );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += herodmg );
 
-        sp = 0;
+        entrantIdx = 0;
         // Defeat is credited to entrant 0 with 5 shared points. The same 5 is added to the local
         // shard total on the next line, so the two values must stay equal.
-        ScEntrantDefeatMonsterEvent( sp, 5, 10004, 1 );
-        ScEntrantUpdateSherdPointEvent( sp, TutorialSP[sp] += 5 );
+        ScEntrantDefeatMonsterEvent( entrantIdx, 5, 10004, 1 );
+        ScEntrantUpdateSherdPointEvent( entrantIdx, TutorialSP[entrantIdx] += 5 );
 
         ScTableEndPileCardEvent( markIdx );
 
@@ -1572,8 +1568,7 @@ public class TutorialServer : Server, IBattleServer
                         // step after Turn2DropCrystal1, so the second drop shows a price one lower
                         // than the first. Reordering or inserting phases changes the displayed
                         // price.
-                        int tmpP = 38 - (int)state.phase;
-                        ScSupplyUpdateCardPriceEvent( dist_index, tmpP );
+                        ScSupplyUpdateCardPriceEvent( dist_index, 38 - (int)state.phase );
                     }
                     
                     StopTargetCardEffect();
@@ -1710,8 +1705,7 @@ public class TutorialServer : Server, IBattleServer
                         // Same ordinal trick as the turn-2 price. Each of Turn4DropCrystal1..4
                         // shows a price one lower than the phase before, so these four phases must
                         // stay consecutive and in order in the enum.
-                        int tmpP = 82 - (int)state.phase;
-                        ScSupplyUpdateCardPriceEvent( dist_index, tmpP );
+                        ScSupplyUpdateCardPriceEvent( dist_index, 82 - (int)state.phase );
                     }
 
                     if ( card_id == 1 )
