@@ -29,7 +29,6 @@ public class AuthServer : Server {
 	/// The slash is escaped so it prints literally, whatever the culture's date separator.
 	/// </summary>
 	const string DateFormat = "yyyy\\/MM\\/dd HH: mm";
-	private static Action rr;
 
 	protected AuthServer () {
 		serverName = "Auth";

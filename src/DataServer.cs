@@ -120,9 +120,9 @@ public class DataServer : Server
     /// <summary>
     /// Builds the player's avatar model from the full login snapshot. Arrays are handed over as
     /// they arrive, so matching indices across arrays describe the same item. For example,
-    /// partInvId[i], partArray[i], partUsed[i] and partEndAt[i] are all fields of part i.
+    /// partInvId[i], partId[i], partUsed[i] and partEndAt[i] are all fields of part i.
     /// </summary>
-    public void ScAvatarInfo(int id, string name, int gems, int chaosiumWhite, int chaosiumGreen, int chaosiumBlue, int chaosiumRed, int chaosiumYellow, int exp, int level, int partNum, int[] partInvId, int[] partArray, int[] partUsed, int[] partEndAt, int partMax, int deckMax, int[] deckId, string deckName, string deckVerified, int[] deckCard01Id, int[] deckCard02Id, int[] deckCard03Id, int[] deckCard04Id, int[] deckCard05Id, int[] deckCard06Id, int[] deckCard07Id, int[] deckCard08Id, int[] deckCard09Id, int[] deckCard10Id, int[] deckCard11Id, int[] deckCard12Id, int[] deckCard13Id, int[] deckCard14Id, int[] deckCard15Id, int[] deckCard16Id, int[] deckCard17Id, int[] deckCard18Id, int[] deckCard19Id, int[] deckCard20Id, int[] deckCard21Id, int[] deckCard22Id, int[] deckCard23Id, int[] deckCard24Id, int[] nextIdxTwo, int[] nextIdxThree, int cardMax, int[] cardInvId, int[] cardInvCcId, int[] noticeInvId, int[] noticeId, int[] noticeReaded, string noticeExpireDate, int[] itemInvId, int[] itemId, int[] clCharaId, int[] clLevel, int[] clPoint, int[] achivementInvId, int[] achivementId)
+    public void ScAvatarInfo(int id, string name, int gems, int chaosiumWhite, int chaosiumGreen, int chaosiumBlue, int chaosiumRed, int chaosiumYellow, int exp, int level, int partNum, int[] partInvId, int[] partId, int[] partUsed, int[] partEndAt, int partMax, int deckMax, int[] deckId, string deckName, string deckVerified, int[] deckCard01Id, int[] deckCard02Id, int[] deckCard03Id, int[] deckCard04Id, int[] deckCard05Id, int[] deckCard06Id, int[] deckCard07Id, int[] deckCard08Id, int[] deckCard09Id, int[] deckCard10Id, int[] deckCard11Id, int[] deckCard12Id, int[] deckCard13Id, int[] deckCard14Id, int[] deckCard15Id, int[] deckCard16Id, int[] deckCard17Id, int[] deckCard18Id, int[] deckCard19Id, int[] deckCard20Id, int[] deckCard21Id, int[] deckCard22Id, int[] deckCard23Id, int[] deckCard24Id, int[] nextIdxTwo, int[] nextIdxThree, int cardMax, int[] cardInvId, int[] cardInvCcId, int[] noticeInvId, int[] noticeId, int[] noticeReaded, string noticeExpireDate, int[] itemInvId, int[] itemId, int[] clCharaId, int[] clLevel, int[] clPoint, int[] achivementInvId, int[] achivementId)
     {
         Debug.Log("DataServer:");
 
@@ -148,7 +148,7 @@ public class DataServer : Server
         param.partInvIdSet = partInvId;
 
         // attention! id
-        param.partIdSet = partArray;
+        param.partIdSet = partId;
         
         
         param.partUsedSet = partUsed;
@@ -224,7 +224,7 @@ public class DataServer : Server
     {
 
         // parts is a comma-separated id list, for example "3,7,12" becomes {3,7,12}. An empty or
-        // null string gives null (see string2intArray), not an empty array.
+        // null string gives an empty array (see string2intArray).
         AvatarPart.SetRegisterParts(this.string2intArray(parts));
 
         // The register-parts list must be stored before the state flips to AvatarRegister, so that

@@ -119,12 +119,12 @@ public class Server
     /// The log reads like "DataServer: Error No.24" plus the localized text. The queued handler
     /// receives the raw number.
     /// </summary>
-    public void ScErrorNo(int i)
+    public void ScErrorNo(int errorNo)
     {
-        Debug.Log(this.serverName + "Server: Error No." + i.ToString() + ErrorMessages.Get(i));
+        Debug.Log(this.serverName + "Server: Error No." + errorNo.ToString() + ErrorMessages.Get(errorNo));
         MainController.Instance.Commands += () =>
         {
-            MainController.Instance.ErrorNo(i);
+            MainController.Instance.ErrorNo(errorNo);
         };
         
     }
@@ -155,8 +155,7 @@ public class Server
         }
         else
         {
-            // Empty or null input yields null, because Enumerable.Empty is not guaranteed to be an
-            // int[] and the as cast can fail. Callers must accept null.
+            // Empty or null input yields an empty array: Enumerable.Empty<int> is an empty int[].
             return System.Linq.Enumerable.Empty<int>() as int[];
         }
     }
