@@ -4,18 +4,18 @@ using I2.Loc;
 
 public static class ErrorMessages
 {
-    static Dictionary<int, string> SelectPhrases;
+    static Dictionary<int, string> Messages;
 
     /// <summary>
     /// Unknown numbers give an empty string, not an error. InitializeLocalization must run first,
-    /// or SelectPhrases is null and ContainsKey throws.
+    /// or Messages is null and ContainsKey throws.
     /// </summary>
     public static string Get(int no)
     {
         string message = string.Empty;
-        if (SelectPhrases.ContainsKey(no))
+        if (Messages.ContainsKey(no))
         {
-            message = SelectPhrases[no];
+            message = Messages[no];
         }
         return message;
     }
@@ -48,6 +48,6 @@ public static class ErrorMessages
         dic.Add(24, ScriptLocalization.Get("通信が切断されました"));
 
         // The table is swapped in as one assignment, so Get never sees a partly filled dictionary.
-        SelectPhrases = dic;
+        Messages = dic;
     }
 }

@@ -998,13 +998,12 @@ public class MainController : BaseController
             if (request.responseCode == ULConstantHttp.OK_200)
             {
                 gotXml = true;
-                string xmlStr = request.downloadHandler.text;
                 byte[] donwloadBinary = request.downloadHandler.data;
 
                 // XMLファイルの読み込み.
-                Stream str = new MemoryStream(donwloadBinary);
+                Stream stream = new MemoryStream(donwloadBinary);
                 // テキストストリームを開く.
-                XmlTextReader textReader = new XmlTextReader(str);
+                XmlTextReader textReader = new XmlTextReader(stream);
                 // A null resolver stops the reader from fetching external DTDs or entities named
                 // in the downloaded XML.
                 textReader.XmlResolver = null;

@@ -133,8 +133,7 @@ public class ULConstant : MonoBehaviour
     private string ColorToHex(Color32 color)
     {
         // Alpha is dropped. The result is always six uppercase hex digits with no leading '#'.
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
 
     private Color HexToColor(string hex)

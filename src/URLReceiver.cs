@@ -7,7 +7,7 @@ class ULResponse {
     public string order_id;
     public string[] order_id_set;
     public string response_code;
-    public ULResponse(string s, string[] s_set, string r) { order_id = s; order_id_set = s_set; response_code = r; }
+    public ULResponse(string orderId, string[] orderIdSet, string responseCode) { order_id = orderId; order_id_set = orderIdSet; response_code = responseCode; }
 }
 
 public class UrlReceiver : MonoBehaviour {
