@@ -32,7 +32,7 @@ public class CardSelector : MonoBehaviour
     /// The last SelectCards slot, kept hidden at zero width and scale, then grown in at one end
     /// while paging so the row appears to slide.
     /// </summary>
-    private SelectCard RestCards;
+    private SelectCard SpareCard;
 
     [SerializeField]
     private Image[] DiceImages;
@@ -139,9 +139,9 @@ public class CardSelector : MonoBehaviour
         LeftButton.gameObject.SetActive(false);
         RightButton.gameObject.SetActive(false);
 
-        RestCards = SelectCards[SelectCards.Length - 1];
-        RestCards.layoutElement.preferredWidth = 0;
-        RestCards.Scaler.transform.localScale = Vector3.zero;
+        SpareCard = SelectCards[SelectCards.Length - 1];
+        SpareCard.layoutElement.preferredWidth = 0;
+        SpareCard.Scaler.transform.localScale = Vector3.zero;
 
         for (int i = 0; i < SelectCards.Length; ++i)
         {
@@ -150,8 +150,7 @@ public class CardSelector : MonoBehaviour
             if (i < allCardIds.Count)
             {
                 SelectCards[i].layoutElement.gameObject.SetActive(true);
-                var dice = allCardIds[i];
-                SelectCards[i].SetDice(i, dice, false);
+                SelectCards[i].SetDice(i, allCardIds[i], false);
             }
             else
             {
@@ -188,9 +187,9 @@ public class CardSelector : MonoBehaviour
         LeftButton.gameObject.SetActive(false);
         RightButton.gameObject.SetActive(false);
 
-        RestCards = SelectCards[SelectCards.Length - 1];
-        RestCards.layoutElement.preferredWidth = 0;
-        RestCards.Scaler.transform.localScale = Vector3.zero;
+        SpareCard = SelectCards[SelectCards.Length - 1];
+        SpareCard.layoutElement.preferredWidth = 0;
+        SpareCard.Scaler.transform.localScale = Vector3.zero;
 
         for (int i = 0; i < SelectCards.Length; ++i)
         {
@@ -198,8 +197,7 @@ public class CardSelector : MonoBehaviour
             if (i < allCardIds.Count)
             {
                 SelectCards[i].layoutElement.gameObject.SetActive(true);
-                var dice = allCardIds[i];
-                SelectCards[i].SetDice(i, dice, false);
+                SelectCards[i].SetDice(i, allCardIds[i], false);
             }
             else
             {
@@ -235,8 +233,8 @@ public class CardSelector : MonoBehaviour
         // The right arrow shows only when there are more cards than page1Max.
         RightButton.gameObject.SetActive(!(pageMax == 0));
 
-        RestCards = SelectCards[SelectCards.Length - 1];
-        RestCards.Scaler.transform.localScale = Vector3.zero;
+        SpareCard = SelectCards[SelectCards.Length - 1];
+        SpareCard.Scaler.transform.localScale = Vector3.zero;
 
         for (int i = 0; i < SelectCards.Length; ++i)
         {
@@ -244,8 +242,7 @@ public class CardSelector : MonoBehaviour
             if (i < allCardIds.Count)
             {
                 SelectCards[i].layoutElement.gameObject.SetActive(true);
-                var card = allCardIds[i];
-                SelectCards[i].SetCard(i, card, false);
+                SelectCards[i].SetCard(i, allCardIds[i], false);
             }
             else
             {
@@ -253,7 +250,7 @@ public class CardSelector : MonoBehaviour
             }
         }
         // After the loop, so the spare slot stays hidden at zero width while active.
-        RestCards.layoutElement.preferredWidth = 0;
+        SpareCard.layoutElement.preferredWidth = 0;
     }
 
     public bool IsAddSelect(bool bAdd = true)
@@ -284,35 +281,35 @@ public class CardSelector : MonoBehaviour
         RightButton.interactable = false;
         LeftButton.interactable = false;
 
-        RestCards.layoutElement.preferredWidth = 0;
-        RestCards.Scaler.transform.localScale = Vector3.zero;
+        SpareCard.layoutElement.preferredWidth = 0;
+        SpareCard.Scaler.transform.localScale = Vector3.zero;
 
         if (bDirRight)
         {
             // Moving left adds the card at the new first position at the front of the row.
             int cardIndex = pageNum;
-            RestCards.layoutElement.transform.SetSiblingIndex(0);
-            RestCards.SetCard(0, allCardIds[cardIndex], selectedIndexis.Contains(cardIndex));
+            SpareCard.layoutElement.transform.SetSiblingIndex(0);
+            SpareCard.SetCard(0, allCardIds[cardIndex], selectedIndexis.Contains(cardIndex));
         }
         else
         {
             // Moving right adds the card at the new last position; sibling index 10 puts it at the
             // end.
             int cardIndex = pageNum + page1Max - 1;
-            RestCards.layoutElement.transform.SetSiblingIndex(10);
-            RestCards.SetCard(0, allCardIds[cardIndex], selectedIndexis.Contains(cardIndex));
+            SpareCard.layoutElement.transform.SetSiblingIndex(10);
+            SpareCard.SetCard(0, allCardIds[cardIndex], selectedIndexis.Contains(cardIndex));
         }
 
         var seq = DOTween.Sequence();
         // Scale 100 matches the resting scale set on slots in the callback.
-        seq.Join(RestCards.Scaler.DOScale(100, moveTime));
+        seq.Join(SpareCard.Scaler.DOScale(100, moveTime));
         seq.Join(DOTween.To(
-            () => RestCards.layoutElement.preferredWidth,
-            (n) => RestCards.layoutElement.preferredWidth = n,
+            () => SpareCard.layoutElement.preferredWidth,
+            (n) => SpareCard.layoutElement.preferredWidth = n,
             CardWidth, moveTime));
 
         // The slot leaving is at the far end from the one entering; the last visible slot is
-        // Length - 2 because the final slot is RestCards.
+        // Length - 2 because the final slot is SpareCard.
         var removeCard = bDirRight ? SelectCards[SelectCards.Length - 2] : SelectCards[0];
         seq.Join(removeCard.Scaler.DOScale(0, moveTime));
         seq.Join(DOTween.To(
@@ -321,7 +318,7 @@ public class CardSelector : MonoBehaviour
             0, moveTime));
 
         // Once the animation ends, every visible slot is rebound to its real position and reset to
-        // full size, and RestCards is hidden again.
+        // full size, and SpareCard is hidden again.
         seq.AppendCallback(() =>
         {
             for (int i = 0; i < SelectCards.Length - 1; i++)
@@ -330,8 +327,7 @@ public class CardSelector : MonoBehaviour
                 {
                     SelectCards[i].layoutElement.gameObject.SetActive(true);
                     int cardIndex = i + pageNum;
-                    var card = allCardIds[cardIndex];
-                    SelectCards[i].SetCard(cardIndex, card, selectedIndexis.Contains(cardIndex));
+                    SelectCards[i].SetCard(cardIndex, allCardIds[cardIndex], selectedIndexis.Contains(cardIndex));
                     SelectCards[i].Scaler.localScale = Vector3.one * 100;
                     SelectCards[i].layoutElement.preferredWidth = CardWidth;
                 }
@@ -340,8 +336,8 @@ public class CardSelector : MonoBehaviour
                     SelectCards[i].layoutElement.gameObject.SetActive(false);
                 }
             }
-            RestCards.layoutElement.preferredWidth = 0;
-            RestCards.Scaler.transform.localScale = Vector3.zero;
+            SpareCard.layoutElement.preferredWidth = 0;
+            SpareCard.Scaler.transform.localScale = Vector3.zero;
         });
         seq.AppendCallback(() => RightButton.interactable = true);
         seq.AppendCallback(() => LeftButton.interactable = true);

@@ -132,27 +132,27 @@ public class DarkroomController : BaseController {
       Unlight.Models.RealMoneyItem item =  Unlight.Models.RealMoneyItem.Index(i);
       string name = string.Empty;
       decimal price = 0;
-      string strMP = string.Empty;
+      string priceText = string.Empty;
       if (item.RmItemType == 1 ){
         name = item.Name;
-        price = (decimal)item.Price;
-        strMP = price.ToString();
+        price = item.Price;
+        priceText = price.ToString();
         name= item.Name;
-        strMP = ULIAP.GetLocalizedPriceStr(item.Id);
+        priceText = ULIAP.GetLocalizedPriceStr(item.Id);
         // A price string of "0" is treated as the store having no entry for this item.
-        if (strMP == "0"){
-          strMP = "Not Found";
+        if (priceText == "0"){
+          priceText = "Not Found";
         }
       }
       else{
         name = item.Name;
-        price = (decimal)item.Price;
+        price = item.Price;
         // Items that are not type 1 are priced in gems and shown with a leading full width space.
-        strMP = "　" + price.ToString();
+        priceText = "　" + price.ToString();
       }
       RealMoneyItems[i].Id = item.Id;
       RealMoneyItems[i].Name.text = name == string.Empty ? item.Name : name;
-      RealMoneyItems[i].Price.text = strMP;
+      RealMoneyItems[i].Price.text = priceText;
       RealMoneyItems[i].RmItemType = item.RmItemType;
       RealMoneyItems[i].SetItemBg(item.RmItemType);
       RealMoneyItems[i].Item = item;

@@ -66,15 +66,15 @@ public class DeckSelectDeck : MonoBehaviour
 		// that count keep their previous state.
 		for (int i = 0; i < charaImgNames.Length; i++)
 		{
-			var spt = SpriteManager.Instance.GetSprite(charaImgNames[i]);
+			var sprite = SpriteManager.Instance.GetSprite(charaImgNames[i]);
 			// スプライトが取得できていれば
-			var isEnable = spt != null;
+			var isEnable = sprite != null;
 			// A missing sprite only disables the image. The old sprite stays assigned but is
 			// hidden.
 			this.CharaImgs[i].enabled = isEnable;
 			if (isEnable)
 			{
-				this.CharaImgs[i].sprite = spt;
+				this.CharaImgs[i].sprite = sprite;
 				// Sized after assignment so the image takes the new sprite's dimensions.
 				this.CharaImgs[i].SetNativeSize();
 			}

@@ -132,8 +132,7 @@ public class Dice : MonoBehaviour, IInputGesture
 		// ダイスを初期配置し、角度をランダム化
 		transform.localPosition = start;
 		// Starts three faces away, wrapped to 0..5. E.g. colour 4 starts on 1.
-		int c = (int)Mathf.Repeat(color + 3f, 6);
-		SetFrontFaceColor(c);
+		SetFrontFaceColor((int)Mathf.Repeat(color + 3f, 6));
 		// SetFrontFaceColor sets Color to that starting face; the die lands on color.
 		Color = color;
 		// Up to 3600° per axis; angles wrap, so this is just a random orientation.

@@ -138,7 +138,7 @@ public class SegmentDeckTabs
                 // Matches are appended per price in criteria order, so the result is grouped by
                 // price rather than keeping input order.
                 tmpPrice.AddRange(
-                    result.FindAll(kv => Unlight.Models.Card.ID(kv.Key).Price == price).ToList()
+                    result.FindAll(kv => Unlight.Models.Card.ID(kv.Key).Price == price)
                 );
             }
             result = tmpPrice;
@@ -152,7 +152,7 @@ public class SegmentDeckTabs
             foreach (var color in criteria[FilterType.Color])
             {
                 tmpColor.AddRange(
-                    result.FindAll(kv => Unlight.Models.Card.ID(kv.Key).Color == color).ToList()
+                    result.FindAll(kv => Unlight.Models.Card.ID(kv.Key).Color == color)
                 );
             }
             result = tmpColor;
