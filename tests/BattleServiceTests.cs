@@ -4,7 +4,7 @@ using Unlight.Models;
 using Xunit;
 
 /// <summary>
-/// The battle through BattleServer and the battle stand-in (issue 10, network side): the deal, the
+/// The battle through BattleServer and the battle stand-in: the deal, the
 /// answers to moves, the finish.
 /// </summary>
 public class BattleServiceTests : System.IDisposable

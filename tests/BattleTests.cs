@@ -8,7 +8,7 @@ using Xunit;
 using Phase = TutorialState.Phase;
 
 /// <summary>
-/// The battle board's rules (issue 10) and the tutorial (issue 12), through the example's Boot
+/// The battle board's rules and the tutorial, through the example's Boot
 /// and SceneTable.
 /// </summary>
 public class BattleTests

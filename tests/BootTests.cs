@@ -8,7 +8,7 @@ using Unlight.Models;
 using Xunit;
 
 /// <summary>
-/// The boot (issue 6) through the example's Boot and SceneTable against the server stand-in.
+/// The boot through the example's Boot and SceneTable against the server stand-in.
 /// </summary>
 public class BootTests
 {

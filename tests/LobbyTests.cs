@@ -5,7 +5,7 @@ using Unlight.Models;
 using Xunit;
 using State = MainController.SceneState;
 
-/// <summary>The lobby's jobs (issue 7, and the lobby side of issue 8) through LobbyServer and the lobby stand-in.</summary>
+/// <summary>The lobby's work through LobbyServer and the lobby stand-in.</summary>
 public class LobbyTests
 {
     static Unlight.Models.Avatar Avatar { get { return Player.Instance.Avatar; } }

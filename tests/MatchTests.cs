@@ -6,7 +6,7 @@ using Unlight.Models;
 using Xunit;
 
 /// <summary>
-/// Matching (issue 9): MatchServer and MatchController against the match stand-in.
+/// Matching: MatchServer and MatchController against the match stand-in.
 /// </summary>
 public class MatchTests : System.IDisposable
 {

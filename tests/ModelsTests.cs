@@ -6,8 +6,8 @@ using Unlight.Models;
 using Xunit;
 
 /// <summary>
-/// The master data (issue 4) through ConstLoader, the rules the models rest on, and the player's
-/// credentials and language (issue 2).
+/// The master data through ConstLoader, the rules the models rest on, and the player's
+/// credentials and language.
 /// </summary>
 public class ModelsTests
 {

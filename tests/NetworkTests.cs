@@ -68,7 +68,7 @@ static class Net
     }
 }
 
-/// <summary>Account (issue 3) and the lobby and data login (issue 5) against the stand-in.</summary>
+/// <summary>Account and the lobby and data login against the stand-in.</summary>
 public class NetworkTests
 {
     [Fact]

@@ -7,7 +7,7 @@ using Unlight.Models;
 using Xunit;
 
 /// <summary>
-/// The battle screen's pieces (issue 11) in the Battle scene against the stand-in; the select
+/// The battle screen's pieces in the Battle scene against the stand-in; the select
 /// events and answers the stand-in never sends are given to BattleServer as if it had.
 /// </summary>
 public class PiecesTests : System.IDisposable

@@ -9,7 +9,7 @@ using Unlight.Models;
 using Xunit;
 
 /// <summary>
-/// The screen ends of the lobby jobs (issue 7) and the dark room (issue 8), through the example's
+/// The lobby's and the dark room's screens, through the example's
 /// scene table against the stand-in (Net boots and registers).
 /// </summary>
 public class ScreensTests
