@@ -126,8 +126,8 @@ public class ULConstant : MonoBehaviour
     public string GetColorHex(int i)
     {
         // i must be a valid ColorSet index, or ArgumentOutOfRangeException is thrown. The Color32
-        // cast clamps each channel and scales it to 0-255, so (1, 0, 0) gives "FF0000".
-        return ColorToHex((Color32)ColorSet[i]);
+        // conversion clamps each channel and scales it to 0-255, so (1, 0, 0) gives "FF0000".
+        return ColorToHex(ColorSet[i]);
     }
 
     private string ColorToHex(Color32 color)
