@@ -62,8 +62,13 @@ public class BattleTests
     public void TwoDiceOpeningsWithoutAMoveLogOutWithAnAlert()
     {
         BootToTitle();
-        SceneManager.LoadScene("Battle", LoadSceneMode.Additive);
+        // the screen connects to a listener that never answers, so only the events below reach it
+        var quiet = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        quiet.Start();
         var server = BattleServer.Instance;
+        Assert.True(EngineHost.RunUntil(() => server.Port == TestHost.Servers.BattlePort));
+        server.Port = ((System.Net.IPEndPoint)quiet.LocalEndpoint).Port;
+        SceneManager.LoadScene("Battle", LoadSceneMode.Additive);
         server.ScLoginCert("ok", "key");
         server.ScMatchOk(2, new[] { 1, 2 }, "a, b", new[] { 10, 10 }, new[] { 10, 10 }, new[] { -1, -1 }, 1, 5, 0, 3,
             new int[0], 12, new int[0], new[] { 1, 1, 5 }, new[] { 1, 1, 5 }, new int[0], new int[0], 0, 0,
@@ -95,6 +100,7 @@ public class BattleTests
         server.ScEntrantUpdateHitPointEvent(0, 3);
         Frames();
         Assert.Equal(10, Game.Instance.PlayerEntrant().HP);
+        quiet.Stop();
     }
 
     static Phase TutorialPhase
